@@ -4,9 +4,9 @@ using System.Linq;
 using System.Text;
 using System.IO;
 using Newtonsoft.Json;
-using PdfSharp.Pdf;
-using PdfSharp.Pdf.IO;
-using PdfSharp.Drawing;
+using PdfSharpCore.Pdf;
+using PdfSharpCore.Pdf.IO;
+using PdfSharpCore.Drawing;
 
 namespace PDFReportGenerator
 {
