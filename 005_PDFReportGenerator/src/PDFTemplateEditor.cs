@@ -13,7 +13,7 @@ namespace PDFReportGenerator
         /// </summary>
         public static string[] DefaultTemplateText = new string[] {"{\"DefaultFont\": \"Verdana,20,Regular\",",
             "\"Shapes\": {\"default\": [ \"Line\", \"LightGray\", \"PageWidth,1,0,CenterY\" ]},",
-            "\"ParagraphSections\": {\"default\": [ \"Default,8,Regular\", \"SteelBlue\", \"PageWidth,30,CenterX,Bottom-36\" ]},",
+            "\"ParagraphSections\": {\"default\": [ \"Default,8,Regular\", \"SteelBlue\", \"Center\", \"PageWidth,30,CenterX,Bottom-36\" ]},",
             "\"ImageLayout\": {\"default\":\"256,256,CenterX,CenterY\"}}"};
         
         /// <summary>
@@ -97,15 +97,15 @@ namespace PDFReportGenerator
                     {
                         lineEnd = "\"],";
                     }
-                    // Only layout is written, so the other three parameters never reach the file.
-                    next += "\n\"" + tag + "\":[\"" + layout + lineEnd;
+                    // The entry is [font, color, alignment, layout], the order GeneratePDF reads.
+                    next += "\n\"" + tag + "\":[\"" + properties + "\", \"" + color + "\", \"" + alignment + "\", \"" + layout + lineEnd;
                     outputLines[i] = next;
                 }
             }
             File.WriteAllLines(templateName, outputLines);
         }
         /// <summary>
-        /// This method is a stub
+        /// This method adds a shape to the template
         /// </summary>
         /// <param name="templateName"></param>
         /// <param name="tag"></param>
@@ -114,7 +114,32 @@ namespace PDFReportGenerator
         /// <param name="layout"></param>
         public static void AddShape(string templateName, string tag, string type, string color, string layout)
         {
-
+            string[] templateLines = File.ReadAllLines(templateName);
+            string[] outputLines = new string[templateLines.Length];
+            Array.Copy(templateLines, outputLines, templateLines.Length);
+            for (int i = 0; i < templateLines.Length; i++)
+            {
+                var next = templateLines[i].Trim(' ');
+                string lineEnd;
+                if (next.StartsWith("\"Shapes\""))
+                {
+                    // "]}," marks the end of the Shapes line in the default layout.
+                    if (next.EndsWith("]},"))
+                    {
+                        next = next.Remove(next.Length - 2);
+                        next += ",";
+                        lineEnd = "\"]},";
+                    }
+                    else
+                    {
+                        lineEnd = "\"],";
+                    }
+                    // The entry is [type, color, layout], the order GeneratePDF reads.
+                    next += "\n\"" + tag + "\":[\"" + type + "\", \"" + color + "\", \"" + layout + lineEnd;
+                    outputLines[i] = next;
+                }
+            }
+            File.WriteAllLines(templateName, outputLines);
         }
 
         /// <summary>
