@@ -10,7 +10,8 @@ namespace Program.Tests
     public class ShpfTests
     {
         /// <summary>
-        /// Writes a recording with a width-1 and a width-2 channel; frame f holds f, 10f, 10f + 1.
+        /// Writes a recording with a width-1 channel at 1000 Hz and a width-2 channel at 2000 Hz; frame f
+        /// holds f, 10f, 10f + 1.
         /// </summary>
         internal static void WriteRecording(string path, int frames)
         {
@@ -20,7 +21,7 @@ namespace Program.Tests
                 file.WriteHeader(new ShpfHeader(ShpfProcessorType.Intel, ShpfDataSource.BT, 2, 3));
                 file.WriteParameterList(new List<ShpfChannelParameter>
                 {
-                    new ShpfChannelParameter(0, -1, 1, 1000, 1000, 1, 1, "EMG 1", "V"),
+                    new ShpfChannelParameter(0, -1, 1, 1000, 1000, 0.5, 1, "EMG 1", "V"),
                     new ShpfChannelParameter(1, -2, 2, 2000, 2000, 1, 2, "ACC 1", "g"),
                 });
                 for (int f = 0; f < frames; f++)
