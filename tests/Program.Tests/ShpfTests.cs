@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Shpf;
 using Shpf.Exceptions;
 using Shpf.Global;
@@ -9,27 +11,45 @@ namespace Program.Tests
 {
     public class ShpfTests
     {
+        internal const string StartTime = "2020-01-02T03:04:05";
+        internal static readonly DateTime Start = new DateTime(2020, 1, 2, 3, 4, 5, DateTimeKind.Utc);
+
         /// <summary>
-        /// Writes a recording with a width-1 channel at 1000 Hz and a width-2 channel at 2000 Hz; frame f
-        /// holds f, 10f, 10f + 1.
+        /// A channel starting at StartTime, ranging from -range to range, numbered systemChannel.
         /// </summary>
-        internal static void WriteRecording(string path, int frames)
+        internal static ShpfChannelParameter Channel(string name, string internalName, double rate, int width, double range, int systemChannel)
+        {
+            return new ShpfChannelParameter(systemChannel, 1, 0, 1, 0, 1000, systemChannel, -range, range, rate, rate, 1,
+                systemChannel, systemChannel, true, true, -1, 0, width, name, "V", internalName,
+                HpfChannelType.randomDataChannel, ChannelDataType.Float, "StartTrigger", "StopTrigger", StartTime);
+        }
+
+        internal static void Write(string path, List<ShpfChannelParameter> channels, int frames, Func<int, float[]> frame)
         {
             using (FileStream fs = new FileStream(path, FileMode.Create))
             {
                 ShpfFile file = new ShpfFile(fs);
-                file.WriteHeader(new ShpfHeader(ShpfProcessorType.Intel, ShpfDataSource.BT, 2, 3));
-                file.WriteParameterList(new List<ShpfChannelParameter>
-                {
-                    new ShpfChannelParameter(0, -1, 1, 1000, 1000, 0.5, 1, "EMG 1", "V"),
-                    new ShpfChannelParameter(1, -2, 2, 2000, 2000, 1, 2, "ACC 1", "g"),
-                });
+                file.WriteHeader(new ShpfHeader(ShpfProcessorType.Intel, ShpfDataSource.BT, channels.Count, channels.Sum(c => c.ChannelWidth)));
+                file.WriteParameterList(channels);
                 for (int f = 0; f < frames; f++)
                 {
-                    file.WriteDataFrame(new float[] { f, 10 * f, 10 * f + 1 });
+                    file.WriteDataFrame(frame(f));
                 }
                 file.FinishWrite();
             }
+        }
+
+        /// <summary>
+        /// Writes a recording with a width-1 channel at 1000 Hz and a width-2 channel at 2000 Hz;
+        /// frame f holds f, 10f, 10f + 1.
+        /// </summary>
+        internal static void WriteRecording(string path, int frames)
+        {
+            Write(path, new List<ShpfChannelParameter>
+            {
+                new ShpfChannelParameter(0, -1, 1, 1000, 1000, 0.5, 1, "EMG 1", "V"),
+                new ShpfChannelParameter(1, -2, 2, 2000, 2000, 1, 2, "ACC 1", "g"),
+            }, frames, f => new float[] { f, 10 * f, 10 * f + 1 });
         }
 
         [Fact]

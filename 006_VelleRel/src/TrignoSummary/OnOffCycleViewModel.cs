@@ -124,19 +124,19 @@ namespace VelleRel.TrignoSummary
                     {
                         if (t > 0)
                         {
-                            _Start = reflist[i].XValue;
+                            _Start = (double)reflist[i].XValue;
                             if (DataMarkerStart != null)
                                 DataMarkerStart(this, new DataMarkerStartEventArgs(_ID, _SourceID, _Start));
                             
                         }
                         else
                         {
-                            _Stop = reflist[i].XValue;
+                            _Stop = (double)reflist[i].XValue;
                             if (_Start < _Stop)
                             {
                                 // The buffer is cleared only after a complete cycle. Otherwise it
                                 // keeps growing across stops that come before the first start.
-                                var segment = _DataBuffer.Where(p => p.XValue >= _Start && p.XValue <= _Stop).ToList();
+                                var segment = _DataBuffer.Where(p => (double)p.XValue >= _Start && (double)p.XValue <= _Stop).ToList();
                                 ProcessData(segment);
                                 _DataBuffer.Clear();
                             }

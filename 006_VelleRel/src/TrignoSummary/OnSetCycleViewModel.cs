@@ -130,7 +130,7 @@ namespace VelleRel.TrignoSummary
                     {
                         if (t > 0)
                         {
-                            _CurrentTimeStamp = reflist[i].XValue;
+                            _CurrentTimeStamp = (double)reflist[i].XValue;
 
                             if (DataMarkerStart != null)
                                 DataMarkerStart(this, new DataMarkerStartEventArgs(_ID, _SourceID, _CurrentTimeStamp));
@@ -148,7 +148,7 @@ namespace VelleRel.TrignoSummary
                                 // The resampling returns fewer points when the cycle is already
                                 // shorter than the window, and the size check in ProcessData then
                                 // rejects it.
-                                var segment = _DataBuffer.Where(p => p.XValue >= _LastTimeStamp && p.XValue <= _CurrentTimeStamp).ToList().DownSampleListFixedSize(_NormWindowSize);
+                                var segment = _DataBuffer.Where(p => (double)p.XValue >= _LastTimeStamp && (double)p.XValue <= _CurrentTimeStamp).ToList().DownSampleListFixedSize(_NormWindowSize);
 
                                 ProcessData(segment);
                                 _DataBuffer.Clear();

@@ -401,8 +401,24 @@ namespace VelleRel.TrignoSummary
             else
             { return "N/A"; }
         }
+        /// <summary>
+        /// As in SummaryModel: the ranges run from 0 to the largest channel Max, and the totals
+        /// take each channel's peak and mean over its SourceData. With no channel the values keep
+        /// their old ones.
+        /// </summary>
         private void UpdateModel()
         {
+            if (_ChannelModelList != null && _ChannelModelList.Count != 0)
+            {
+                _Line_Y_Max = _ChannelModelList.Select(t => t.Max).Max();
+                _Line_Y_Min = 0;
+                _BarRangeMax = _ChannelModelList.Select(t => t.Max).Max();
+                _BarRangeMin = 0;
+                _Peak_Sum = (float)_ChannelModelList.Select(t => t.SourceData.Max(p => p.YValue)).Sum();
+                _Peak_Max = (float)_ChannelModelList.Select(t => t.SourceData.Max(p => p.YValue)).Max();
+                _Mean_Sum = (float)_ChannelModelList.Select(t => t.SourceData.Average(p => p.YValue)).Sum();
+                _Mean_Max = (float)_ChannelModelList.Select(t => t.SourceData.Average(p => p.YValue)).Max();
+            }
         }
     }
 }

@@ -43,7 +43,7 @@ namespace VelleRel.Util
             return s;
         }
 
-        public static bool SubStringExistInList(string str, List<string> list)
+        public static bool SubStringExistInList(this string str, List<string> list)
         {
             // This is a case-insensitive substring test. It returns true if any list entry appears
             // anywhere inside str, and false for an empty list.
