@@ -460,7 +460,7 @@ namespace SummaryApp{
         private VelleRel.TrignoSummary.RawModel CreateRawModel(string filename) {
             List<string> temp = new List<string>();
             temp.Add("threshold");
-            VelleRel.TrignoSummary.RawModel RM = new VelleRel.TrignoSummary.RawModel(filename, false, 1, VelleRel.TrignoSummary.TimeRangeType.SpecifiedTimeRange);
+            VelleRel.TrignoSummary.RawModel RM = new VelleRel.TrignoSummary.RawModel(filename, false, 1, VelleRel.TrignoSummary.TimeRangeType.Absolute);
             return RM;
         }
 
