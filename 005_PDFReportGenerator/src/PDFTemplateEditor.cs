@@ -77,32 +77,8 @@ namespace PDFReportGenerator
         /// <param name="layout"></param>
         public static void AddParagraphSection(string templateName, string tag, string properties, string color, string alignment, string layout)
         {
-            string[] templateLines = File.ReadAllLines(templateName);
-            string[] outputLines = new string[templateLines.Length];
-            Array.Copy(templateLines, outputLines, templateLines.Length);
-            for (int i = 0; i < templateLines.Length; i++)
-            {
-                var next = templateLines[i].Trim(' ');
-                string lineEnd;
-                if (next.StartsWith("\"ParagraphSections\""))
-                {
-                    // "]}," marks the end of the ParagraphSections line in the default layout.
-                    if (next.EndsWith("]},"))
-                    {
-                        next = next.Remove(next.Length - 2);
-                        next += ",";
-                        lineEnd = "\"]},";
-                    }
-                    else
-                    {
-                        lineEnd = "\"],";
-                    }
-                    // The entry is [font, color, alignment, layout], the order GeneratePDF reads.
-                    next += "\n\"" + tag + "\":[\"" + properties + "\", \"" + color + "\", \"" + alignment + "\", \"" + layout + lineEnd;
-                    outputLines[i] = next;
-                }
-            }
-            File.WriteAllLines(templateName, outputLines);
+            // The entry is [font, color, alignment, layout], the order GeneratePDF reads.
+            AddListEntry(templateName, "\"ParagraphSections\"", tag, properties, color, alignment, layout);
         }
         /// <summary>
         /// This method adds a shape to the template
@@ -114,6 +90,14 @@ namespace PDFReportGenerator
         /// <param name="layout"></param>
         public static void AddShape(string templateName, string tag, string type, string color, string layout)
         {
+            // The entry is [type, color, layout], the order GeneratePDF reads.
+            AddListEntry(templateName, "\"Shapes\"", tag, type, color, layout);
+        }
+        /// <summary>
+        /// Inserts "tag": [fields] on the line of a section whose entries are lists
+        /// </summary>
+        private static void AddListEntry(string templateName, string section, string tag, params string[] fields)
+        {
             string[] templateLines = File.ReadAllLines(templateName);
             string[] outputLines = new string[templateLines.Length];
             Array.Copy(templateLines, outputLines, templateLines.Length);
@@ -121,9 +105,9 @@ namespace PDFReportGenerator
             {
                 var next = templateLines[i].Trim(' ');
                 string lineEnd;
-                if (next.StartsWith("\"Shapes\""))
+                if (next.StartsWith(section))
                 {
-                    // "]}," marks the end of the Shapes line in the default layout.
+                    // "]}," marks the end of the section's line in the default layout.
                     if (next.EndsWith("]},"))
                     {
                         next = next.Remove(next.Length - 2);
@@ -134,8 +118,7 @@ namespace PDFReportGenerator
                     {
                         lineEnd = "\"],";
                     }
-                    // The entry is [type, color, layout], the order GeneratePDF reads.
-                    next += "\n\"" + tag + "\":[\"" + type + "\", \"" + color + "\", \"" + layout + lineEnd;
+                    next += "\n\"" + tag + "\":[\"" + string.Join("\", \"", fields) + lineEnd;
                     outputLines[i] = next;
                 }
             }
