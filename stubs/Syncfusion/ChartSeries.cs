@@ -71,7 +71,7 @@ namespace Syncfusion.UI.Xaml.Charts
 
     /// <summary>
     /// The exponential fit y = Intercept * e^(Slope * x) of its series' points, by least squares of
-    /// ln y on x.
+    /// ln y on x; NaN for fewer than two points.
     /// </summary>
     public class Trendline
     {
@@ -91,7 +91,12 @@ namespace Syncfusion.UI.Xaml.Charts
 
         private (double A, double R) Fit()
         {
-            return MathNet.Numerics.Fit.Exponential(Series.Values(Series.XBindingPath).ToArray(), Series.Values(Series.YBindingPath).ToArray());
+            double[] x = Series.Values(Series.XBindingPath).ToArray();
+            if (x.Length < 2)
+            {
+                return (double.NaN, double.NaN);
+            }
+            return MathNet.Numerics.Fit.Exponential(x, Series.Values(Series.YBindingPath).ToArray());
         }
     }
 }
