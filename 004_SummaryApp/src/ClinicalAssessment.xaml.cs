@@ -931,13 +931,12 @@ namespace SummaryApp {
     private bool UpdateBarchart(TELLEMEXDataModel tellemexDataModel, TimeSpan begin, TimeSpan end, string IntervalListOverride = null) {
       List<TimeSpanDataChannel> emgData = tellemexDataModel.GetSelectedIntervalData(begin, end, 0.0f, MainWindowProperties.SENSOR_TAG);
       List<TimeSpanDataChannel> mufrData = tellemexDataModel.GetActiveMUFRs(emgData, MainWindowProperties.SENSOR_TAG);
-      List<float> MUAPAmplitudeList = tellemexDataModel.SensorDataList[0].PeakMotorUnitAmplitudes.Values.ToList();
+      List<float> MUAPAmplitudeList = tellemexDataModel.SensorDataList.First(sensor => sensor.internalSensorName.Equals(MainWindowProperties.SENSOR_TAG)).PeakMotorUnitAmplitudes.Values.ToList();
 
       List<BarPlotModel> Histogram1DataList = new List<BarPlotModel>();
       foreach (var mufr in mufrData) {
         // Uses the same letter-to-index mapping as processTELLEMEXData to look up this unit's peak
-        // amplitude. Amplitudes always come from SensorDataList[0], whatever sensor tag was
-        // selected.
+        // amplitude, taken from the selected sensor.
         int letter_int = mufr.ChannelName.Split().Last().ToCharArray()[0] - 65;
         BarPlotModel bpm = new BarPlotModel {
           XValue = MUAPAmplitudeList[letter_int] * 1000

@@ -14,6 +14,7 @@ namespace SummaryApp
         public MainWindow()
         {
             InitializeComponent();
+            grid_Content.LayoutUpdated += Window_ContentRendered;
             MainWindowProperties.ContentGrid = grid_Content;
             MainWindowProperties.ContentGrid.Children.Add(new LandingPage());
         }

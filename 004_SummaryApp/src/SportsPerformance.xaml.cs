@@ -235,8 +235,11 @@ namespace SummaryApp
             {
                 IntervalRange irange;
                 MainChart.Delete_Click(intervalListBox, out irange);
-                // The returned range identifies the interval in each chart. The amplitude and
-                // firing-rate lists are left in AllAvgAmps and AllAvgFRs.
+                // The returned range identifies the interval in each chart. Its amplitude and
+                // firing-rate lists sit at the position of its series, which carries its label.
+                int seriesIndex = regressionPlotControl.ScatterSeries.ToList().FindIndex(series => series.Label == irange.IntervalLabel);
+                AllAvgAmps.RemoveAt(seriesIndex);
+                AllAvgFRs.RemoveAt(seriesIndex);
                 regressionPlotControl.RemoveLine(irange);
                 performanceIndexChart.RemovePerformanceValue(irange);
             }
