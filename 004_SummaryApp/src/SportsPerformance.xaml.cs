@@ -186,10 +186,11 @@ namespace SummaryApp
                     {
                         // FindPerformanceBoundary throws when any interval's amplitude list is
                         // empty (First on an empty list). The lists just added are taken back out
-                        // so later boundary calculations skip this interval, but its regression
-                        // line and list entry stay.
+                        // with the interval's regression line, so later boundary calculations skip
+                        // it and the lists stay in step with the series; its list entry stays.
                         AllAvgFRs.Remove(avgFRs);
                         AllAvgAmps.Remove(avgAmps);
+                        regressionPlotControl.RemoveLine(irange);
                         HelpBox.NoDataInInterval();
                         return;
                     }
@@ -237,10 +238,14 @@ namespace SummaryApp
                 MainChart.Delete_Click(intervalListBox, out irange);
                 // The returned range identifies the interval in each chart. Its amplitude and
                 // firing-rate lists sit at the position of its series, which carries its label.
+                // An interval with no data has no series and no lists left.
                 int seriesIndex = regressionPlotControl.ScatterSeries.ToList().FindIndex(series => series.Label == irange.IntervalLabel);
-                AllAvgAmps.RemoveAt(seriesIndex);
-                AllAvgFRs.RemoveAt(seriesIndex);
-                regressionPlotControl.RemoveLine(irange);
+                if (seriesIndex >= 0)
+                {
+                    AllAvgAmps.RemoveAt(seriesIndex);
+                    AllAvgFRs.RemoveAt(seriesIndex);
+                    regressionPlotControl.RemoveLine(irange);
+                }
                 performanceIndexChart.RemovePerformanceValue(irange);
             }
 
