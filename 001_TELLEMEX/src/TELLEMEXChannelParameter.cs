@@ -128,14 +128,14 @@ namespace TELLEMEX
         public byte StartTimeOffset { get { return _data[PARAMETER_START_TIME]; } set { _data[PARAMETER_START_TIME] = value; } }
 
         /// <summary>
-        /// The string setters copy the UTF-8 bytes to the field start and leave the rest of the
-        /// field as it was. The setter reads value.Length, so a null throws.
+        /// The string setters copy the UTF-8 bytes to the field start, cut to the field size, and
+        /// leave the rest of the field as it was. The setter reads value.Length, so a null throws.
         /// </summary>
-        public string Unit { get { return mUnit; } set { byte[] _ns = Encoding.UTF8.GetBytes(value); Array.Copy(_ns, 0, _data, PARAMETER_UNIT, _ns.Length); mUnit = value; } }
-        public string InternalName { get { return mInternalName; } set { byte[] _ns = Encoding.UTF8.GetBytes(value); Array.Copy(_ns, 0, _data, PARAMETER_INTERNAL_NAME, _ns.Length); mInternalName = value; } }
-        public string StartTrigger { get { return mStartTrigger; } set { byte[] _ns = Encoding.UTF8.GetBytes(value); Array.Copy(_ns, 0, _data, PARAMETER_START_TRIGGER, _ns.Length); mStartTrigger = value; } }
-        public string StopTrigger { get { return mStopTrigger; } set { byte[] _ns = Encoding.UTF8.GetBytes(value); Array.Copy(_ns, 0, _data, PARAMETER_STOP_TRIGGER, _ns.Length); mStopTrigger = value; } }
-        public string StartTime { get { return mStartTime; } set { byte[] _ns = Encoding.UTF8.GetBytes(value); Array.Copy(_ns, 0, _data, PARAMETER_START_TIME, _ns.Length); mStartTime = value; } }
+        public string Unit { get { return mUnit; } set { byte[] _ns = Encoding.UTF8.GetBytes(value); Array.Copy(_ns, 0, _data, PARAMETER_UNIT, Math.Min(_ns.Length, STRING_BUFFER_SIZE)); mUnit = value; } }
+        public string InternalName { get { return mInternalName; } set { byte[] _ns = Encoding.UTF8.GetBytes(value); Array.Copy(_ns, 0, _data, PARAMETER_INTERNAL_NAME, Math.Min(_ns.Length, STRING_BUFFER_SIZE)); mInternalName = value; } }
+        public string StartTrigger { get { return mStartTrigger; } set { byte[] _ns = Encoding.UTF8.GetBytes(value); Array.Copy(_ns, 0, _data, PARAMETER_START_TRIGGER, Math.Min(_ns.Length, STRING_BUFFER_SIZE)); mStartTrigger = value; } }
+        public string StopTrigger { get { return mStopTrigger; } set { byte[] _ns = Encoding.UTF8.GetBytes(value); Array.Copy(_ns, 0, _data, PARAMETER_STOP_TRIGGER, Math.Min(_ns.Length, STRING_BUFFER_SIZE)); mStopTrigger = value; } }
+        public string StartTime { get { return mStartTime; } set { byte[] _ns = Encoding.UTF8.GetBytes(value); Array.Copy(_ns, 0, _data, PARAMETER_START_TIME, Math.Min(_ns.Length, STRING_BUFFER_SIZE)); mStartTime = value; } }
 
         public TELLEMEXChannelParameter(int hardwareChannel, double externalGain, double externalOffset, double internalGain, double internalOffset,
             Int64 requestedNumberOfSamples, int dataIndex, double rangeMin, double rangeMax, double perChannelSampleRate, double requestedPerChannelSampleRate,

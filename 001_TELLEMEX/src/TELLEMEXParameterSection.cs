@@ -67,8 +67,9 @@ namespace TELLEMEX
             // after the loop.
             _stream.Write(dataSamplesPerFrame, 0, 4);
 
-            // recalculate samples per packet
+            // recalculate samples per packet, and the byte size from what the loop writes
             _samplesPerFrame = 0;
+            _byteSize = 14;
 
             for (int i = 0; i < _list.Count; i++)
             {
@@ -122,10 +123,12 @@ namespace TELLEMEX
 
             }
 
-            // Write samples per Packet
+            // Write samples per Packet, then return to the section's end
+            long end = _stream.Position;
             _stream.Seek(pos, SeekOrigin.Begin);
             dataSamplesPerFrame = BitConverter.GetBytes(_samplesPerFrame);
             _stream.Write(dataSamplesPerFrame, 0, 4);
+            _stream.Seek(end, SeekOrigin.Begin);
 
             _stream.Flush();
         }

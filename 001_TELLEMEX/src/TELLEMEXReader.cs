@@ -182,7 +182,8 @@ namespace TELLEMEX
             for (int i = 0; i < _parameterCount; i++)
             {
                 TELLEMEXParameter param = GetParameter();
-                _parameterList.Add(param);
+                if (param != null)
+                    _parameterList.Add(param);
             }
 
             _dataOffset += parameterListOffset;
@@ -190,8 +191,8 @@ namespace TELLEMEX
 
         /// <summary>
         /// Reads one parameter record at the current position. Channels are parsed field by field;
-        /// list parameters are registered and skipped using their next value. Any other kind
-        /// returns null with the stream left after the name.
+        /// list parameters are registered and skipped using their next value. Any other kind is
+        /// skipped the same way and returns null.
         /// </summary>
         public TELLEMEXParameter GetParameter()
         {
@@ -262,6 +263,7 @@ namespace TELLEMEX
 
             }
 
+            _stream.Seek(startPos + next, SeekOrigin.Begin); // jump to next Parameter
             return null;
         }
 
@@ -275,9 +277,8 @@ namespace TELLEMEX
             // Throws if the parameter was not produced by this reader's GetParameter.
             ValueParameterInfo parameterStartPosition = ValueParameters[parameter];
 
-            // The stream seeks to FileIndex, not beginningAddress, so the offset moves the bounds
-            // check but the bytes still come from FileIndex.
-            _stream.Seek(parameterStartPosition.FileIndex, SeekOrigin.Begin);
+            // The offset counts values from the resume point, for the bytes and the bounds check.
+            _stream.Seek(parameterStartPosition.FileIndex + valueOffset, SeekOrigin.Begin);
 
             long beginningAddress = parameterStartPosition.FileIndex + valueOffset;
 
@@ -309,7 +310,7 @@ namespace TELLEMEX
 
             ValueParameterInfo parameterStartPosition = ValueParameters[parameter];
 
-            _stream.Seek(parameterStartPosition.FileIndex, SeekOrigin.Begin);
+            _stream.Seek(parameterStartPosition.FileIndex + valueOffset, SeekOrigin.Begin);
 
             long beginningAddress = parameterStartPosition.FileIndex + valueOffset;
 

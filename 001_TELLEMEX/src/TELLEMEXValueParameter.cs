@@ -58,8 +58,12 @@ namespace TELLEMEX
             byte[] name = System.Text.Encoding.UTF8.GetBytes(Name);
             // A name longer than STRING_BUFFER_SIZE bytes in UTF-8 would overrun into the
             // following header fields, so it is rejected.
+            // The temporary file is closed and deleted first, since the constructor fails with it.
             if (name.Length > TELLEMEXParameter.STRING_BUFFER_SIZE)
+            {
+                CloseParameter();
                 throw new Exception("Parameter name is too long (max: 32 bytes)");
+            }
             Array.Copy(name, 0, parameterHeadBytes, TELLEMEXParameter.PARAMETER_NAME, name.Length);
 
             // Write parameter header to stream
@@ -149,7 +153,7 @@ namespace TELLEMEX
 
             // Update Parameter size
             _parameterSize += tmpBytes.Count;
-            CurrentPosition += _parameterSize;
+            CurrentPosition += tmpBytes.Count;
             // Write Float values to  end of paramterTemp stream
             tempParameterStream.Write(tmpBytes.ToArray(), 0, tmpBytes.Count);
 
@@ -187,7 +191,7 @@ namespace TELLEMEX
 
             // Update Parameter size
             _parameterSize += tmpBytes.Count;
-            CurrentPosition += _parameterSize;
+            CurrentPosition += tmpBytes.Count;
             // Write Int values to  end of paramterTemp stream
             tempParameterStream.Write(tmpBytes.ToArray(), 0, tmpBytes.Count);
 

@@ -94,6 +94,51 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void UnknownRecordIsSkippedAndListsReadFromAnOffset()
+        {
+            using (TempFolder temp = new TempFolder())
+            {
+                string path = temp.File("rec.tellemex");
+                WriteRecording(path, 1);
+                byte[] bytes = File.ReadAllBytes(path);
+                string text = System.Text.Encoding.ASCII.GetString(bytes);
+                bytes[text.IndexOf("sensor_1_EMG") - TELLEMEXParameter.PARAMETER_NAME + TELLEMEXParameter.PARAMETER_TYPE] = 9;
+
+                TELLEMEXReader reader = new TELLEMEXReader(new MemoryStream(bytes));
+                List<TELLEMEXParameter> parameters = reader.ReadParameterList();
+                Assert.Equal(new[] { "firing times", "totals" }, parameters.ConvertAll(p => p.Name));
+                Assert.Equal(new List<float> { 2f }, reader.ReadFloatValueParameter((TELLEMEXFloatValueParameter)parameters[0], 5, 2));
+                Assert.Equal(new List<int> { 5 }, reader.ReadIntValueParameter((TELLEMEXIntValueParameter)parameters[1], 1, 1));
+            }
+        }
+
+        [Fact]
+        public void LongChannelStringsAreCutToTheirField()
+        {
+            string tooLong = new string('x', 40);
+            TELLEMEXChannelParameter channel = new TELLEMEXChannelParameter(1, 1, 0, 1, 0, 10, 1, -1, 1, 100, 100, 1, 1, 1, true, true, -1, 0, 1,
+                "ch", tooLong, "internal", HpfChannelType.randomDataChannel, ChannelDataType.Float, "start", "stop", tooLong);
+
+            byte[] data = channel.ToByteArray();
+            Assert.Equal("internal", System.Text.Encoding.UTF8.GetString(data, TELLEMEXChannelParameter.PARAMETER_INTERNAL_NAME, 32).TrimEnd('\0'));
+        }
+
+        [Fact]
+        public void ParameterSectionCountsItsBytesAndEndsAtItsEnd()
+        {
+            MemoryStream stream = new MemoryStream();
+            TELLEMEXParameterSection section = new TELLEMEXParameterSection(new List<TELLEMEXParameter>
+            {
+                new TELLEMEXChannelParameter(0, -1, 1, 100, 100, 1, 1, "a", "V"),
+                new TELLEMEXChannelParameter(1, -1, 1, 100, 100, 1, 2, "b", "V"),
+            }, stream);
+
+            Assert.Equal(stream.Length, section.SectionSize);
+            Assert.Equal(stream.Length, stream.Position);
+            Assert.Equal(3, section.SamplesPerFrame);
+        }
+
+        [Fact]
         public void ForeignFileTypeAndNegativeFrameCountAreRejected()
         {
             using (TempFolder temp = new TempFolder())
