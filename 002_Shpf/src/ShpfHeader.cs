@@ -490,23 +490,22 @@ namespace Shpf
         {
             // 转换为字节
             _recordDate = Encoding.UTF8.GetBytes(recordDate);
-            // The cast wraps lengths above 255 modulo 256, and the copy below then stores only
-            // that many leading bytes of the string.
-            _recordDateOffset = (byte)(Encoding.UTF8.GetByteCount(recordDate));
+            // Each length is one byte, so at most the first 255 bytes of a string are stored.
+            _recordDateOffset = (byte)Math.Min(Encoding.UTF8.GetByteCount(recordDate), byte.MaxValue);
             _testRunName = Encoding.UTF8.GetBytes(testRunName);
-            _testRunNameOffset = (byte)(Encoding.UTF8.GetByteCount(testRunName));
+            _testRunNameOffset = (byte)Math.Min(Encoding.UTF8.GetByteCount(testRunName), byte.MaxValue);
             _setRunName = Encoding.UTF8.GetBytes(setRunName);
-            _setRunNameOffset = (byte)(Encoding.UTF8.GetByteCount(setRunName));
+            _setRunNameOffset = (byte)Math.Min(Encoding.UTF8.GetByteCount(setRunName), byte.MaxValue);
             _repRunName = Encoding.UTF8.GetBytes(repRunName);
-            _repRunNameOffset = (byte)(Encoding.UTF8.GetByteCount(repRunName));
+            _repRunNameOffset = (byte)Math.Min(Encoding.UTF8.GetByteCount(repRunName), byte.MaxValue);
             _testConfigName = Encoding.UTF8.GetBytes(testConfigName);
-            _testConfigNameOffset = (byte)(Encoding.UTF8.GetByteCount(testConfigName));
+            _testConfigNameOffset = (byte)Math.Min(Encoding.UTF8.GetByteCount(testConfigName), byte.MaxValue);
             _subjectName = Encoding.UTF8.GetBytes(subjectName);
-            _subjectNameOffset = (byte)(Encoding.UTF8.GetByteCount(subjectName));
+            _subjectNameOffset = (byte)Math.Min(Encoding.UTF8.GetByteCount(subjectName), byte.MaxValue);
             _operatorName = Encoding.UTF8.GetBytes(operatorName);
-            _operatorNameOffset = (byte)(Encoding.UTF8.GetByteCount(operatorName));
+            _operatorNameOffset = (byte)Math.Min(Encoding.UTF8.GetByteCount(operatorName), byte.MaxValue);
             _comments = Encoding.UTF8.GetBytes(comment);
-            _commentsOffset = (byte)(Encoding.UTF8.GetByteCount(comment));
+            _commentsOffset = (byte)Math.Min(Encoding.UTF8.GetByteCount(comment), byte.MaxValue);
             // 字符串总长度
             _headerByteSize = _recordDateOffset + _testRunNameOffset + _setRunNameOffset + _repRunNameOffset + _testConfigNameOffset + _subjectNameOffset +
                 _operatorNameOffset + _commentsOffset + HEADER_FIXED_SIZE;
@@ -531,6 +530,7 @@ namespace Shpf
             OperatorID = operatorID;
             ChannelNum = channelNum;
             SampleNumPerFrame = samplePerFrame;
+            TotalFrames = totalFrames;
             // Both size and offset are set to the full header length. The parameter section
             // therefore begins immediately after the header's last string byte.
             HeaderSize = _headerByteSize;

@@ -86,6 +86,21 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void HeaderKeepsItsFrameCount()
+        {
+            MemoryStream stream = new MemoryStream();
+            ShpfFile file = new ShpfFile(stream);
+            file.WriteHeader(new ShpfHeader(ShpfProcessorType.Intel, ShpfDataSource.BT, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 7,
+                StartTime, "testRun", "setRun", "repRun", "testConfig", "subject", "operator", "comment"));
+            file.WriteParameterList(new List<ShpfChannelParameter> { Channel("EMG 1", "EMG 1", 1000, 1, 1, 0) });
+
+            ShpfFile read = new ShpfFile();
+            read.LoadShpfFile(new MemoryStream(stream.ToArray()));
+            Assert.Equal(7, read.TotalFrames);
+            Assert.Equal("EMG 1", read.ReadParameterList()[0].Name);
+        }
+
+        [Fact]
         public void AnotherFileTypeByteIsRejected()
         {
             using (TempFolder temp = new TempFolder())
