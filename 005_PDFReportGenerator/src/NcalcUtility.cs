@@ -20,9 +20,8 @@ namespace PDFReportGenerator
                 }
             }
             expression.EvaluateFunction += NCalcExtensionFunctions;
-            // The cast assumes the result is a double, so an expression that NCalc returns as an
-            // integer or boolean throws here.
-            return (double)expression.Evaluate();
+            // NCalc returns whole-number expressions as integers, so the result is converted.
+            return System.Convert.ToDouble(expression.Evaluate());
         }
 
         /// <summary>

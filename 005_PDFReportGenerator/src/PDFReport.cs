@@ -53,7 +53,7 @@ namespace PDFReportGenerator
             XGraphics graph = XGraphics.FromPdfPage(pdfPage);
 
             //Initialize the default font which is used by the text alignment function
-            PDFTemplateUtility.GetFont(Template.DefaultFont);
+            PDFTemplateUtility.DefaultFont = PDFTemplateUtility.GetFont(Template.DefaultFont);
             //Drawing shapes onto the graph. Should always be called before anything else is drawn
             foreach (List<string> props in Template.Shapes.Values)
             {
@@ -74,6 +74,7 @@ namespace PDFReportGenerator
                     {
                         graph.DrawImage(imgStore, PDFTemplateUtility.GetLayoutPosition(Template.ImageLayout[location], pdfPage));
                     }
+                    imgStore.Dispose();
                 }
             }
 
@@ -107,7 +108,7 @@ namespace PDFReportGenerator
             pdfDocument.Save(OutputFilename);
         }
         /// <summary>
-        /// This method combines the pdfs of multiple reports. Should be the last set of methods called, and it deletes the source pdfs as it goes.
+        /// This method combines the pdfs of multiple reports. Should be the last set of methods called, and it deletes the source pdfs once the aggregate is saved.
         /// Only the aggregate pdf will be retained
         /// </summary>
         /// <param name="outputDocumentName"></param>
@@ -125,11 +126,13 @@ namespace PDFReportGenerator
                     PdfPage page = nextDocument.Pages[idx];
                     outputDocument.AddPage(page);
                 }
-                // Each source is deleted once its pages are copied, so a failure on a later file
-                // leaves earlier sources already gone.
-                File.Delete(nextReport);
             }
             outputDocument.Save(outputDocumentName);
+            // The sources are deleted only once the combined file is saved.
+            foreach (string nextReport in reports)
+            {
+                File.Delete(nextReport);
+            }
         }
     }
 }

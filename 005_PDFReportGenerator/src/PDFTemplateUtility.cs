@@ -17,8 +17,8 @@ namespace PDFReportGenerator
         public static Dictionary<string, XStringFormat> StringFormats = new Dictionary<string, XStringFormat>();
         public static Dictionary<string, XBrush> Colors = new Dictionary<string, XBrush>();
         /// <summary>
-        /// Set by the first GetFont call with an explicit font, and later used as the source for
-        /// "Default".
+        /// Set by the first GetFont call with an explicit font and by each report to its template's
+        /// DefaultFont, and later used as the source for "Default".
         /// </summary>
         public static XFont DefaultFont;
 

@@ -64,6 +64,34 @@ namespace Program.Tests
                 Assert.Equal(2, PageCount(combined));
                 Assert.False(File.Exists(first));
                 Assert.False(File.Exists(second));
+
+                // A source that cannot be opened loses none of the others.
+                string third = WriteReport(temp, "third", "Three");
+                Assert.ThrowsAny<IOException>(() => new PDFReport().CombineReports(temp.File("none.pdf"), third, temp.File("missing.pdf")));
+                Assert.True(File.Exists(third));
+            }
+        }
+
+        [Fact]
+        public void EachReportUsesItsTemplatesDefaultFont()
+        {
+            using (TempFolder temp = new TempFolder())
+            {
+                // Whichever font an earlier report left as the default, one of the two would show it.
+                string[] families = { "DejaVu Sans", "DejaVu Serif" };
+                for (int i = 0; i < 2; i++)
+                {
+                    string template = temp.File("template.json");
+                    File.WriteAllText(template, "{\"DefaultFont\": \"" + families[i] + ",20,Regular\", \"Shapes\": {},\n"
+                        + "\"ParagraphSections\": {\"body\": [\"Default\", \"Black\", \"Center\", \"PageWidth,30,CenterX,Bottom-36\"]}}");
+                    new PDFReport().GeneratePDF(temp.File("report"), template, null,
+                        new Dictionary<string, List<string>> { { "Hello", new List<string> { "body" } } });
+
+                    string pdf = File.ReadAllText(temp.File("report.pdf"));
+                    Assert.Contains("/BaseFont /", pdf);
+                    Assert.Contains(families[i].Replace(" ", "#20"), pdf);
+                    Assert.DoesNotContain(families[1 - i].Replace(" ", "#20"), pdf);
+                }
             }
         }
 
@@ -81,6 +109,8 @@ namespace Program.Tests
             Assert.Equal(page.Width.Point, footer.Width);
             Assert.Equal(0, footer.X);
             Assert.Equal(page.Height - 30 - 36, footer.Y);
+
+            Assert.Equal(120, PDFTemplateUtility.GetLayoutPosition("100,20,Left,10*12", page).Y);
         }
 
         [Fact]
