@@ -16,17 +16,33 @@ namespace Program.Tests
         /// </summary>
         private static void Feed(CycleViewModel model, params int[] highs)
         {
-            int k = 0;
-            Action<double, double> push = (source, reference) =>
+            Feed(model, 1, false, highs);
+        }
+
+        /// <summary>
+        /// The same signal in blocks of the given size; with zeroes the reference is 0 at the last
+        /// sample before each change of sign.
+        /// </summary>
+        private static void Feed(CycleViewModel model, int block, bool zeroes, int[] highs)
+        {
+            List<SummaryDataPoint> source = new List<SummaryDataPoint>();
+            List<SummaryDataPoint> reference = new List<SummaryDataPoint>();
+            Action<double, double> push = (value, sign) =>
             {
-                double x = k++ / 10.0;
-                model.ReadData(new List<SummaryDataPoint> { new SummaryDataPoint(x, source) }, new List<SummaryDataPoint> { new SummaryDataPoint(x, reference) });
+                if (zeroes && reference.Count > 0 && reference.Last().YValue != sign)
+                    reference.Last().YValue = 0;
+                source.Add(new SummaryDataPoint(source.Count / 10.0, value));
+                reference.Add(new SummaryDataPoint(reference.Count / 10.0, sign));
             };
             for (int i = 0; i < 5; i++) push(0, -1);
             for (int c = 0; c < highs.Length; c++)
             {
                 for (int i = 0; i < highs[c]; i++) push(c + 1, 1);
                 for (int i = 0; i < 5; i++) push(0, -1);
+            }
+            for (int k = 0; k < source.Count; k += block)
+            {
+                model.ReadData(source.Skip(k).Take(block).ToList(), reference.Skip(k).Take(block).ToList());
             }
         }
 
@@ -76,6 +92,39 @@ namespace Program.Tests
             Assert.Equal(13, model._AverageData[0].YValue, 6);
             Assert.Equal(15, model._AverageData[9].YValue, 6);
             Assert.Equal(Enumerable.Range(5, 10).Select(v => 2.0 * v), model._PeakData.Select(p => p.YValue));
+
+            // A short cycle between two full ones leaves the average to those two: (1 + 3) / 2 times the gain.
+            OnSetCycleViewModel gap = new OnSetCycleViewModel(Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), 10, 10, "EMG 1", 10, 0, 5, 100, 0, 1, 2, "Red", false, 0);
+            Feed(gap, 5, 2, 5, 5);
+            Assert.Equal(4, gap._AverageData[0].YValue, 6);
+        }
+
+        [Fact]
+        public void CyclesDoNotDependOnBlocksOrZeroSamples()
+        {
+            Func<CycleViewModel>[] makers =
+            {
+                () => new OnOffCycleViewModel(Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), 10, 10, "EMG 1", 0, 5, 100, 0, 1, 2, "Red", false, 0),
+                () => new OnSetCycleViewModel(Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), 10, 10, "EMG 1", 10, 0, 5, 100, 0, 1, 2, "Red", false, 0),
+            };
+            int[] highs = { 5, 5, 5, 5 };
+            foreach (Func<CycleViewModel> make in makers)
+            {
+                CycleViewModel expected = make();
+                Feed(expected, highs);
+                Assert.NotEmpty(expected._AverageData);
+
+                // The whole signal in one block, and the signal with a zero before each crossing.
+                CycleViewModel whole = make();
+                Feed(whole, 1000, false, highs);
+                CycleViewModel zeroes = make();
+                Feed(zeroes, 1, true, highs);
+                foreach (CycleViewModel model in new[] { whole, zeroes })
+                {
+                    Assert.Equal(expected._AverageData.Select(p => p.YValue), model._AverageData.Select(p => p.YValue));
+                    Assert.Equal(expected._PeakData.Select(p => p.YValue), model._PeakData.Select(p => p.YValue));
+                }
+            }
         }
 
         [Fact]

@@ -13,9 +13,10 @@ namespace Program.Tests
         /// <summary>
         /// 10 s at 100 Hz. The reference is -1 for 1.5 s, then +1 and -1 in turns of 1.5 s: it rises
         /// at 1.5, 4.5 and 7.5 s and falls at 3, 6 and 9 s. EMG 1 is 0 before the first rise and 1,
-        /// 2, 3 from each rise on; EMG 2 is twice that.
+        /// 2, 3 from each rise on; EMG 2 is twice that. With zeroes the reference is 0 at the sample
+        /// before each rise and fall.
         /// </summary>
-        private static string WriteRecording(TempFolder temp)
+        private static string WriteRecording(TempFolder temp, bool zeroes = false)
         {
             string path = temp.File("cyclic.shpf");
             ShpfTests.Write(path, new List<ShpfChannelParameter>
@@ -26,7 +27,7 @@ namespace Program.Tests
             }, 1000, k =>
             {
                 float s = k < 150 ? 0 : 1 + (k - 150) / 300;
-                return new float[] { 2 * s, s, (k / 150) % 2 == 1 ? 1 : -1 };
+                return new float[] { 2 * s, s, zeroes && (k + 1) % 150 == 0 ? 0 : (k / 150) % 2 == 1 ? 1 : -1 };
             });
             return path;
         }
@@ -57,24 +58,31 @@ namespace Program.Tests
         {
             using (TempFolder temp = new TempFolder())
             {
-                SummaryCyclicModel model = new SummaryCyclicModel(WriteRecording(temp), false, 1f, "EMG", "Trigger");
+                string path = WriteRecording(temp);
+                SummaryCyclicModel model = new SummaryCyclicModel(path, false, 2f, "EMG", "Trigger");
 
-                Assert.True(model.IsReady);
+                // EMG 2 comes first and has no reference after it.
+                Assert.False(model.IsReady);
                 SummaryCyclicChannel channel = Assert.Single(model.ChannelModelList);
                 Assert.IsType<SummaryCyclicOnOffChannel>(channel);
                 Assert.Equal("EMG 1", channel.ModelName);
                 Assert.Equal(2, channel.RefID);
-                // On/off cycles run from each rise to the next fall; the pair gets a gain of 1000.
-                AssertCycles(channel, new[] { 1.5, 4.5, 7.5 }, new[] { 3.0, 6.0, 9.0 }, 151, 2000, 1000);
+                // On/off cycles run from each rise to the next fall; the pair gets the gain.
+                AssertCycles(channel, new[] { 1.5, 4.5, 7.5 }, new[] { 3.0, 6.0, 9.0 }, 151, 4, 2);
 
-                Assert.Equal(5000, model.Line_Y_Max);
-                Assert.Equal(5000, model.Bar_Range_Max);
-                Assert.Equal(3000, model.Peak_Sum);
-                Assert.Equal(3000, model.Peak_Max);
-                Assert.Equal(1650, model.Mean_Sum, 3);
-                Assert.Equal(1650, model.Mean_Max, 3);
+                Assert.Equal(10, model.Line_Y_Max);
+                Assert.Equal(10, model.Bar_Range_Max);
+                Assert.Equal(6, model.Peak_Sum);
+                Assert.Equal(6, model.Peak_Max);
+                Assert.Equal(3.3, model.Mean_Sum, 3);
+                Assert.Equal(3.3, model.Mean_Max, 3);
                 Assert.Equal(10, model.Line_X_Max);
                 Assert.Equal(ShpfTests.Start.AddSeconds(10), model.EndDateTime);
+
+                // A source in the last place has nothing to pair with.
+                SummaryCyclicModel last = new SummaryCyclicModel(path, false, 1f, "Trigger", "EMG");
+                Assert.False(last.IsReady);
+                Assert.Empty(last.ChannelModelList);
             }
         }
 
@@ -82,8 +90,10 @@ namespace Program.Tests
         public void TriggerMapBuildsOnOffAndOnSetChannels()
         {
             using (TempFolder temp = new TempFolder())
+            foreach (bool zeroes in new[] { false, true })
             {
-                string path = WriteRecording(temp);
+                // A zero in the reference is no crossing: the cycles stay the same.
+                string path = WriteRecording(temp, zeroes);
 
                 SummaryCyclicModel onOff = new SummaryCyclicModel(path, Map(CyclicSummaryType.OnOffCycle, 1));
                 SummaryCyclicChannel channel = Assert.IsType<SummaryCyclicOnOffChannel>(Assert.Single(onOff.ChannelModelList));

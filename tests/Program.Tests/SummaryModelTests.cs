@@ -70,13 +70,21 @@ namespace Program.Tests
         {
             using (TempFolder temp = new TempFolder())
             {
-                SummaryModel model = new SummaryModel(WriteRecording(temp), false, ShpfTests.Start.AddHours(-1), ShpfTests.Start.AddSeconds(1),
+                string path = WriteRecording(temp);
+                SummaryModel model = new SummaryModel(path, false, ShpfTests.Start.AddHours(-1), ShpfTests.Start.AddSeconds(1),
                     1f, "EMG 1", TimeRangeType.Absolute);
 
                 SummaryChannel channel = Assert.Single(model.ChannelModelList);
                 Assert.Equal(11, channel.DataList.Count);
                 Assert.Equal(10, channel.PeakValue);
                 Assert.Equal(5, channel.MeanValue);
+
+                // A window between two samples holds none: peak and mean are 0.
+                model = new SummaryModel(path, false, ShpfTests.Start.AddSeconds(0.52), ShpfTests.Start.AddSeconds(0.58), 1f, "EMG 1", TimeRangeType.Absolute);
+                channel = Assert.Single(model.ChannelModelList);
+                Assert.Empty(channel.DataList);
+                Assert.Equal(0, channel.PeakValue);
+                Assert.Equal(0, channel.MeanValue);
             }
         }
 
@@ -122,6 +130,11 @@ namespace Program.Tests
                 List<SummaryDataPoint> bar = model.ChannelModelList[0].GetBarData();
                 Assert.Equal(new object[] { "Peak EMG RMS", "MEAN EMG RMS" }, bar.Select(p => p.XValue));
                 Assert.Equal(new[] { 38000d, 19000d }, bar.Select(p => p.YValue));
+
+                // A window between two samples holds none: peaks and means are 0.
+                model = new RawModel(path, false, ShpfTests.Start.AddSeconds(0.52), ShpfTests.Start.AddSeconds(0.58), 2f, TimeRangeType.Absolute);
+                Assert.All(model.ChannelModelList, c => Assert.Equal(0, c.PeakValue));
+                Assert.All(model.ChannelModelList, c => Assert.Equal(0, c.MeanValue));
             }
         }
     }

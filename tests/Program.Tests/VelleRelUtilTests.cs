@@ -38,6 +38,7 @@ namespace Program.Tests
             // RMS thresholds are shown in mV; whole numbers lose their decimals.
             Assert.Equal("2.50mV", StringUtils.GetThresholdString(TransformChannelTypes.RMS, 0.0025f));
             Assert.Equal("3G", StringUtils.GetThresholdString(TransformChannelTypes.ACC_X, 3f));
+            Assert.Equal("3G", StringUtils.GetThresholdString(TransformChannelTypes.ACC_X, 2.999f));
             Assert.Equal("1.25", StringUtils.GetThresholdString(TransformChannelTypes.Mag_X, 1.25f));
             Assert.Equal("N/A", StringUtils.GetThresholdString(null, 1f));
             Assert.Equal("0.1235", StringUtils.DoFormat4Dig(0.12345));
@@ -53,7 +54,7 @@ namespace Program.Tests
             Assert.Equal(new[] { 0, 5, 10 }, FileUtils.DownSampleRange(eleven, 3));
 
             List<int> twentyFive = Enumerable.Range(0, 25).ToList();
-            Assert.Equal(Enumerable.Range(0, 13).Select(i => 2 * i), twentyFive.DownSampleList(10));
+            Assert.Equal(Enumerable.Range(0, 9).Select(i => 3 * i), twentyFive.DownSampleList(10));
             Assert.Same(eleven, eleven.DownSampleList(11));
 
             List<int> ten = Enumerable.Range(0, 10).ToList();

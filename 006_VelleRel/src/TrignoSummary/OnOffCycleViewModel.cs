@@ -113,13 +113,14 @@ namespace VelleRel.TrignoSummary
             {
                 if (_Sign == 0)
                 {
-                    // Zero counts as its own sign, so a reference passing exactly through 0
-                    // produces two transitions.
                     _Sign = Math.Sign(reflist[i].YValue);
                 }
                 else
                 {
                     int t = Math.Sign(reflist[i].YValue);
+                    // A sample of exactly zero is no crossing; the sign before it stays.
+                    if (t == 0)
+                        continue;
                     if (_Sign != t)
                     {
                         if (t > 0)
@@ -134,11 +135,12 @@ namespace VelleRel.TrignoSummary
                             _Stop = (double)reflist[i].XValue;
                             if (_Start < _Stop)
                             {
-                                // The buffer is cleared only after a complete cycle. Otherwise it
-                                // keeps growing across stops that come before the first start.
+                                // The buffer is emptied up to the stop only after a complete cycle.
+                                // Otherwise it keeps growing across stops that come before the
+                                // first start.
                                 var segment = _DataBuffer.Where(p => (double)p.XValue >= _Start && (double)p.XValue <= _Stop).ToList();
                                 ProcessData(segment);
-                                _DataBuffer.Clear();
+                                _DataBuffer = list.Where(p => (double)p.XValue > _Stop).ToList();
                             }
                         }
                     }

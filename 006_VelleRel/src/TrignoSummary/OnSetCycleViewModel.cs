@@ -74,9 +74,10 @@ namespace VelleRel.TrignoSummary
            }
 
             // A cycle shorter than the window cannot be resampled up to full size, so it is
-            // dropped after its peak has already been recorded.
+            // dropped after its peak has already been recorded, and not counted in the average.
             if (list.Count != _NormWindowSize)
             {
+                _RepeatIndex--;
                 return;
             }
 
@@ -126,6 +127,9 @@ namespace VelleRel.TrignoSummary
                 else
                 {
                     int t = Math.Sign(reflist[i].YValue);
+                    // A sample of exactly zero is no crossing; the sign before it stays.
+                    if (t == 0)
+                        continue;
                     if (_Sign != t)
                     {
                         if (t > 0)
@@ -136,12 +140,13 @@ namespace VelleRel.TrignoSummary
                                 DataMarkerStart(this, new DataMarkerStartEventArgs(_ID, _SourceID, _CurrentTimeStamp));
 
                             // A timestamp that moves backwards, for example after a restart,
-                            // restarts cycle tracking and discards the buffered data.
+                            // restarts cycle tracking and discards the buffered data before the
+                            // edge.
                             if (_LastTimeStamp > _CurrentTimeStamp)
                             {
                                 _LastTimeStamp = _CurrentTimeStamp;
                                 _Offset = 0;
-                                _DataBuffer.Clear();
+                                _DataBuffer = list.Where(p => (double)p.XValue >= _CurrentTimeStamp).ToList();
                             }
                             else
                             {
@@ -151,7 +156,8 @@ namespace VelleRel.TrignoSummary
                                 var segment = _DataBuffer.Where(p => (double)p.XValue >= _LastTimeStamp && (double)p.XValue <= _CurrentTimeStamp).ToList().DownSampleListFixedSize(_NormWindowSize);
 
                                 ProcessData(segment);
-                                _DataBuffer.Clear();
+                                // The samples from the edge on start the next cycle.
+                                _DataBuffer = list.Where(p => (double)p.XValue >= _CurrentTimeStamp).ToList();
                                 _LastTimeStamp = _CurrentTimeStamp;
                             }
                         }

@@ -50,9 +50,9 @@ namespace VelleRel.TrignoSummary
                     // inclusive.
                     _DataList = data.Where(t => (DateTime)t.XValue >= startdate && (DateTime)t.XValue <= enddate).ToList();
                     _DownSampleList = FileUtils.DownSampleList(_DataList,1000);
-                    // Max and Average throw when the range selects no points.
-                    _PeakValue = _DataList.Select(t => t.YValue).Max();
-                    _MeanValue = _DataList.Select(t => t.YValue).Average();
+                    // A range that selects no points gives a peak and mean of 0.
+                    _PeakValue = _DataList.Select(t => t.YValue).DefaultIfEmpty().Max();
+                    _MeanValue = _DataList.Select(t => t.YValue).DefaultIfEmpty().Average();
                     break;
                 case TimeRangeType.Relative:
                     // Relative keeps the given list itself, with no copy and no filtering by
@@ -61,8 +61,8 @@ namespace VelleRel.TrignoSummary
                     // The list is thinned to a 1000 target for plotting, while peak and mean use
                     // every point.
                     _DownSampleList = FileUtils.DownSampleList(_DataList,1000);
-                    _PeakValue = _DataList.Select(t => t.YValue).Max();
-                    _MeanValue = _DataList.Select(t => t.YValue).Average();
+                    _PeakValue = _DataList.Select(t => t.YValue).DefaultIfEmpty().Max();
+                    _MeanValue = _DataList.Select(t => t.YValue).DefaultIfEmpty().Average();
                     break;
             }
         }

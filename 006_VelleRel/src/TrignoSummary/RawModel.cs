@@ -162,7 +162,7 @@ namespace VelleRel.TrignoSummary
                 else if (paramName.Contains("accuracy_mu_"))
                 {
                     int filenum = Int32.Parse(parameters.Last());
-                    if (!newData.MotorUnitShapes.ContainsKey(filenum))
+                    if (!newData.MotorUnitAccuracies.ContainsKey(filenum))
                     {
                         newData.MotorUnitAccuracies.Add(filenum, dataReader.ReadFloatValueParameter((TELLEMEXFloatValueParameter)param, 1).First());
                     }

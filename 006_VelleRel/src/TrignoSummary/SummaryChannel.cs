@@ -50,22 +50,22 @@ namespace VelleRel.TrignoSummary
         public void LoadData(List<SummaryDataPoint> data, DateTime startdate, DateTime enddate, TimeRangeType type)
         {
             // Keeps samples inside the window, with both ends included. XValue must hold a
-            // DateTime, or the cast throws. An empty result makes Max and Average throw. Any other
+            // DateTime, or the cast throws. An empty result gives a peak and mean of 0. Any other
             // type value leaves earlier data unchanged.
             if (type == TimeRangeType.Absolute)
             {
                 _DataList = data.Where(t => (DateTime)(t.XValue) >= startdate && (DateTime)(t.XValue) <= enddate).ToList();
                 _DownSampleList = FileUtils.DownSampleList(_DataList, 1000);
-                _PeakValue = _DataList.Select(t => t.YValue).Max();
-                _MeanValue = _DataList.Select(t => t.YValue).Average();
+                _PeakValue = _DataList.Select(t => t.YValue).DefaultIfEmpty().Max();
+                _MeanValue = _DataList.Select(t => t.YValue).DefaultIfEmpty().Average();
             }
             else if (type == TimeRangeType.Relative)
             {
                 // Keeps the caller's list itself rather than a filtered copy.
                 _DataList = data;
                 _DownSampleList = FileUtils.DownSampleList(_DataList, 1000);
-                _PeakValue = _DataList.Select(t => t.YValue).Max();
-                _MeanValue = _DataList.Select(t => t.YValue).Average();
+                _PeakValue = _DataList.Select(t => t.YValue).DefaultIfEmpty().Max();
+                _MeanValue = _DataList.Select(t => t.YValue).DefaultIfEmpty().Average();
             }
         }
 

@@ -96,6 +96,7 @@ namespace VelleRel.TrignoSummary
             // mapping below would be wrong.
             if (shpfInfo.ChannelNum != channelList.Count)
             {
+                fs.Close();
                 throw new Shpf.Exceptions.ShpfException("Shpf file invalid");
             }
 
@@ -113,17 +114,19 @@ namespace VelleRel.TrignoSummary
             int maxchannelwidth = channelList.Max(t => t.ChannelWidth);
 
             var factoryList = new List<List<SummaryDataPoint>>();
+            // Ready unless a source channel below finds no reference to pair with.
+            mIsReady = true;
             for (var i = 0; i < channelList.Count; i++)
             {
                 if (channelList[i].Name.IndexOf(sourcegroup, StringComparison.OrdinalIgnoreCase)>=0)
                 {
                     // Pairs a source channel with the channel that follows it. A source channel in
-                    // the last position would index past the end of the list.
-                    if (channelList[i + 1].Name.IndexOf(refgroup, StringComparison.OrdinalIgnoreCase) >= 0)
+                    // the last position has none and is left unpaired.
+                    if (i + 1 < channelList.Count && channelList[i + 1].Name.IndexOf(refgroup, StringComparison.OrdinalIgnoreCase) >= 0)
                     {
                         var label = GetAxieLabel(channelList[i].InternalName);
                         SummaryCyclicOnOffChannel c = new SummaryCyclicOnOffChannel(Guid.NewGuid(), i, i + 1, channelList[i].PerChannelSampleRate, channelList[i + 1].PerChannelSampleRate,
-                            channelList[i].Name, (float)channelList[i].RangeMin, (float)channelList[i].RangeMax, 0, 1, 1000, label);
+                            channelList[i].Name, (float)channelList[i].RangeMin, (float)channelList[i].RangeMax, 0, 1, gain, label);
                         _ChannelModelList.Add(c);
                     }
                     else
@@ -170,9 +173,6 @@ namespace VelleRel.TrignoSummary
 
             UpdateModel();
             fs.Close();
-
-            // Marked ready after reading, even when the pairing branch above has cleared the flag.
-            mIsReady = true;
         }
 
         /// <summary>
@@ -194,6 +194,7 @@ namespace VelleRel.TrignoSummary
 
             if (shpfInfo.ChannelNum != channelList.Count)
             {
+                fs.Close();
                 throw new Shpf.Exceptions.ShpfException("Shpf file invalid");
             }
 
@@ -244,6 +245,7 @@ namespace VelleRel.TrignoSummary
                     // With an unknown summary type, construction stops before any data is read, so
                     // IsReady stays false.
                     mIsReady = false;
+                    fs.Close();
                     return;
                 }
             }
@@ -306,6 +308,7 @@ namespace VelleRel.TrignoSummary
 
             if (shpfInfo.ChannelNum != channelList.Count)
             {
+                fs.Close();
                 throw new Shpf.Exceptions.ShpfException("Shpf file invalid");
             }
 
@@ -327,9 +330,10 @@ namespace VelleRel.TrignoSummary
             var reflist = channelList.Where(k => k.InternalName.SubStringExistInList(triggerFilter)).ToList();
 
             // Anything other than exactly one reference match leaves the model empty and not
-            // ready, and the stream is not closed.
+            // ready.
             if (reflist.Count != 1)
             {
+                fs.Close();
                 return;
             }
             var reference = reflist.First();

@@ -19,6 +19,9 @@ namespace VelleRel.TrignoSummary
         protected override void ProcessData(List<SummaryDataPoint> list)
         {
             _CycleRangeList.Add(new OnCycleRange(_Start, _Stop));
+            // A window with no source samples has nothing to average.
+            if (list.Count == 0)
+                return;
             var max = list.Select(t => t.YValue).Max();
             // Spreads the cycle's samples evenly over the normalized range. With 0 to 1 and 200
             // samples, the step is 0.005.
@@ -76,6 +79,9 @@ namespace VelleRel.TrignoSummary
                     continue;
                 }
                 int sign = Math.Sign(reflist[i].YValue);
+                // A sample of exactly zero is no crossing; the sign before it stays.
+                if (sign == 0)
+                    continue;
 
                 if (_Sign != sign)
                 {

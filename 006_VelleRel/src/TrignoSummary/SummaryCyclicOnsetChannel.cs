@@ -51,8 +51,7 @@ namespace VelleRel.TrignoSummary
 
             for (int i = 0; i < reflist.Count; i++)
             {
-                // A zero sample gives sign 0. The next sample then only reseeds the sign, so a
-                // rise through an exact zero is not counted as a crossing.
+                // A zero sample before any other gives sign 0, and the next sample seeds the sign.
                 if (_Sign == 0)
                 {
                     _Sign = Math.Sign(reflist[i].YValue);
@@ -61,6 +60,9 @@ namespace VelleRel.TrignoSummary
                 else
                 {
                     int curveSign = Math.Sign(reflist[i].YValue);
+                    // A sample of exactly zero is no crossing; the sign before it stays.
+                    if (curveSign == 0)
+                        continue;
                     if (_Sign != curveSign && curveSign > 0)
                     {
                         _Stop = (DateTime)reflist[i].XValue;
@@ -129,9 +131,10 @@ namespace VelleRel.TrignoSummary
             {
                 for (int i = 0; i < list.Count; i++)
                 {
-                    // Relies on every cycle having the first cycle's length. Example: _RepeatIndex
-                    // 2, average 10 and new value 4 give (20 + 4) / 3 = 8.
-                    _AverageData[i] = new SummaryDataPoint(i * step, (_AverageData[i].YValue * _RepeatIndex + list[i].YValue) / (_RepeatIndex + 1));
+                    // Relies on every cycle having the first cycle's length. _RepeatIndex - 1 cycles
+                    // are averaged so far. Example: _RepeatIndex 3, average 10 and new value 4 give
+                    // (20 + 4) / 3 = 8.
+                    _AverageData[i] = new SummaryDataPoint(i * step, (_AverageData[i].YValue * (_RepeatIndex - 1) + list[i].YValue) / _RepeatIndex);
                 }
             }
 

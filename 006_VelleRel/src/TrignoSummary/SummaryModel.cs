@@ -136,7 +136,10 @@ namespace VelleRel.TrignoSummary
 
             //读取dig数据创建channel模型列表
             if (header.ChannelNum != parameterList.Count)
+            {
+                fs.Close();
                 throw new Shpf.Exceptions.ShpfException("Shpf file invalid");
+            }
 
             // If parsing fails, the start time stays DateTime.MinValue and loading goes on.
             DateTime.TryParse(parameterList[0].StartTime, out _StartDateTime);
@@ -301,7 +304,10 @@ namespace VelleRel.TrignoSummary
 
             //读取dig数据创建channel模型列表
             if (header.ChannelNum != parameterList.Count)
+            {
+                fs.Close();
                 throw new Shpf.Exceptions.ShpfException("Shpf file invalid");
+            }
 
             DateTime.TryParse(parameterList[0].StartTime, out _StartDateTime);
 

@@ -28,9 +28,9 @@ namespace VelleRel.Util
                 return list;
             }
 
-            // Integer division keeps every numerator-th item, so the result can hold more than n
-            // items. For example, 25 items with n = 10 give a step of 2 and 13 items.
-            int numerator = list.Count / n;
+            // Keeps every numerator-th item, the step rounded up so that at most n items are kept.
+            // For example, 25 items with n = 10 give a step of 3 and 9 items.
+            int numerator = (list.Count + n - 1) / n;
             for(int i = 0; i < list.Count; i++)
             {
                 if(temp.Count == (i / numerator))

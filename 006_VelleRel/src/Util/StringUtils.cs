@@ -18,8 +18,8 @@ namespace VelleRel.Util
         };
 
         /// <summary>
-        /// Drops the decimals when they round to ".00". The remaining number comes from truncating
-        /// the value, not from the rounded text, so 2.999 prints as "2".
+        /// Drops the decimals when they round to ".00", leaving the value rounded to a whole number,
+        /// so 2.999 prints as "3".
         /// </summary>
         public static string DoFormat2Dig(double myNumber)
         {
@@ -27,7 +27,7 @@ namespace VelleRel.Util
 
             if (s.EndsWith("00"))
             {
-                return ((int)myNumber).ToString();
+                return ((int)Math.Round(myNumber)).ToString();
             }
             return s;
         }
@@ -38,7 +38,7 @@ namespace VelleRel.Util
 
             if (s.EndsWith("0000"))
             {
-                return ((int)myNumber).ToString();
+                return ((int)Math.Round(myNumber)).ToString();
             }
             return s;
         }
