@@ -33,10 +33,9 @@ namespace SummaryApp
         {
             // Band index by truncation; with baseMin 0 and baseRange 10, input 25 falls in band 2.
             int index = (int)((input - _BaseMin) / _BaseRange);
-            // Subtracts index * baseRange without baseMin, so the in-band fraction is correct only
-            // when baseMin is 0. Example: 25 with band 2 from 100 to 200 gives 0.5 * 100 + 100 =
-            // 150.
-            return ((input - index * _BaseRange) / _BaseRange) * _AxisOffsetDict[index].Range + _AxisOffsetDict[index].Min;
+            // The in-band fraction is measured from the band's start. Example: 25 with baseMin 0
+            // and band 2 from 100 to 200 gives 0.5 * 100 + 100 = 150.
+            return ((input - _BaseMin - index * _BaseRange) / _BaseRange) * _AxisOffsetDict[index].Range + _AxisOffsetDict[index].Min;
         }
     }
     public class AxisOffsetScale

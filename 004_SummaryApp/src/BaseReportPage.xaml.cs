@@ -26,6 +26,7 @@ namespace SummaryApp
         public Dictionary<int, List<float>>                                            MUAPAmplitudeData;
         public int                                                                     CurrentIntervalIndex;
         private string                                                                 LastSuccessfullyOpenedFile;
+        private GroupFile                                                              LastSuccessfulWorkspaceSettings;
 
         // Constructor -----------------------------------------------------------
         public BaseReportPage(string WindowTitle)
@@ -254,8 +255,9 @@ namespace SummaryApp
                 Utility.HelpBox.InvalidFile();
 
                 // DataModel has already been replaced with the failed file's model, so the last
-                // file that produced a chart is reloaded. On a first failure this is null and
-                // nothing is reloaded.
+                // file that produced a chart is reloaded with its own workspace settings. On a
+                // first failure this is null and nothing is reloaded.
+                CurrentFileWorkspaceSettings = LastSuccessfulWorkspaceSettings;
                 if (LastSuccessfullyOpenedFile != null)
                     ProcessTELLEMEXFile(LastSuccessfullyOpenedFile);
 
@@ -268,6 +270,7 @@ namespace SummaryApp
             // This is recorded only after the chart was built, so the fallback above always names
             // a file that produced a chart.
             this.LastSuccessfullyOpenedFile     = filename;
+            this.LastSuccessfulWorkspaceSettings = CurrentFileWorkspaceSettings;
             this.CurrentFileName                = Path.GetFileName(filename);
             this.CurrentIntervalIndex           = 0;
 

@@ -42,6 +42,7 @@ namespace SummaryApp {
     private MUAPShapesChart MUAPChart;
     private Dictionary<int, List<float>> MUAPAmplitudeData;
     private string LastSuccessfullyOpenedFile = null;
+    private GroupFile LastSuccessfulWorkspaceSettings = null;
     private FiringRatesChart MainChart;
     private TimeSpan _LeftTimeSpan;
     private TimeSpan _RightTimeSpan;
@@ -172,10 +173,8 @@ namespace SummaryApp {
     private void Delete_Click(object sender, RoutedEventArgs e) {
       if (intervalListBox.Items.IndexOf(intervalListBox.SelectedItem) >= 0) {
         var item = intervalListBox.SelectedItem as IntervalRange;
-        // This prefix uses TimeSpan's default format, while UpdateBarchart builds its chart keys
-        // with "mm\-ss\.fff". The removals below therefore match only if the two formats produce
-        // the same text.
-        var historicalDataUniqueIdentifierPrefix = item.Begin.ToString() + "_" + item.End.ToString() + "_";
+        // The same "mm\-ss\.fff" prefix that UpdateBarchart builds its chart keys with.
+        var historicalDataUniqueIdentifierPrefix = item.Begin.ToString("mm\\-ss\\.fff") + "_" + item.End.ToString("mm\\-ss\\.fff") + "_";
         // Images are matched by the "Interval <label>" text that the histogram headers embed in
         // their file names, so every saved histogram image for this interval is deleted from disk
         // and from the list.
@@ -250,10 +249,13 @@ namespace SummaryApp {
         if (input_name == null || input_name == "" || input_name == "Default") {
           input_name = "MotorUnitAssessment";
         }
-        // A '/' is appended before the null check, so the concatenated value is never null at that
-        // point.
-        string report_folder_path = FileUtility.GenereateReportFolder(input_name) + '/';
-        if (report_folder_path == null) return;
+        // The '/' is appended after the null check; without a folder the page is shown again.
+        string report_folder_path = FileUtility.GenereateReportFolder(input_name);
+        if (report_folder_path == null) {
+          Visibility = Visibility.Visible;
+          return;
+        }
+        report_folder_path += '/';
 
         var hwndSource = new HwndSource(new HwndSourceParameters() {
           HwndSourceHook = FileUtility.ApplicationMessageFilter,
@@ -350,6 +352,7 @@ namespace SummaryApp {
         } catch (Exception ex) {
           MessageBox.Show("error generating reportPages and HeaderPages\n" + ex.Message);
           HelpBox.FailedToCreatePDF();
+          Visibility = Visibility.Visible;
           return;
         }
 
@@ -440,9 +443,11 @@ namespace SummaryApp {
             break;
           int index1 = i * images_per_page + index;
           // Images are taken in pairs as left and right subplots, with slot numbers index/2 =
-          // 0,1,2. The pairing relies on left and right images alternating in the list.
+          // 0,1,2. The pairing relies on left and right images alternating in the list; a last
+          // image without a partner is placed alone.
           _ReportPages.Add(OutputImageValues[index1], new List<string> { "subplot_left" + (index / 2) });
-          _ReportPages.Add(OutputImageValues[index1 + 1], new List<string> { "subplot_right" + (index / 2) });
+          if (index1 + 1 < OutputImageValues.Count)
+            _ReportPages.Add(OutputImageValues[index1 + 1], new List<string> { "subplot_right" + (index / 2) });
         }
         res.Add(_ReportPages);
       }
@@ -509,8 +514,11 @@ namespace SummaryApp {
       sensorSelector.SelectionClosed += SensorSelector_SelectionClosed;
       sensorSelector.WindowStyle = WindowStyle.None;
       // Modal: the sensor tag is fixed by the button handler before FiringRatesChart and
-      // MUAPShapesChart read MainWindowProperties.SENSOR_TAG.
+      // MUAPShapesChart read MainWindowProperties.SENSOR_TAG. Closing it without a choice has put
+      // the landing page here.
       sensorSelector.ShowDialog();
+      if (!MainWindowProperties.ContentGrid.Children.Contains(this))
+        return;
 
       if (MainChart != null) {
         MainChart.clk_ShowMUAPData(null, null);
@@ -521,6 +529,7 @@ namespace SummaryApp {
         MainChart.ca = this;
       } catch {
         HelpBox.InvalidFile();
+        CurrentFileWorkspaceSettings = LastSuccessfulWorkspaceSettings;
         if (LastSuccessfullyOpenedFile != null) {
           processTELLEMEXData(LastSuccessfullyOpenedFile);
         }
@@ -531,6 +540,7 @@ namespace SummaryApp {
       content_ListBoxArea.Visibility = Visibility.Visible;
       _ChartDictForReports = new Dictionary<string, SfChart>();
       LastSuccessfullyOpenedFile = filename;
+      LastSuccessfulWorkspaceSettings = CurrentFileWorkspaceSettings;
       _CurrentFileName = Path.GetFileName(filename);
       ColorDictionary.Clear();
       NewFileLoaded = true;
@@ -594,10 +604,9 @@ namespace SummaryApp {
         float max_peak = muft.RawDatas.Max();
         MUFiringRates.Add(letter_int, max_peak);
       }
-      // Reads keys 0..Count-1, so it assumes the unit letters run contiguously from A; a gap in
-      // the letters makes the indexer throw KeyNotFoundException.
-      for (int i = 0; i < MUFiringRates.Count; i++) {
-        Histogram2DataList.Add(new BarPlotModel { XValue = Math.Round(MUFiringRates[i]) });
+      // Every unit's rate in the order read, whichever letters the units carry.
+      foreach (float rate in MUFiringRates.Values) {
+        Histogram2DataList.Add(new BarPlotModel { XValue = Math.Round(rate) });
       }
 
       BarPlotViewModel MUFR_viewModel = new BarPlotViewModel();

@@ -28,8 +28,8 @@ namespace SummaryApp
             // screen set.
             Application.Current.MainWindow.Title = "NeuroMap Reports (v1.1)";
 
-            if (FirstLoad)
-                IsAdministrator();
+            if (FirstLoad && !IsAdministrator())
+                HelpBox.NoAdminPrivelages();
 
             FirstLoad = false;
         }

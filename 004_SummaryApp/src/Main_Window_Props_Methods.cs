@@ -15,8 +15,6 @@ namespace SummaryApp{
 
     public class TELLEMEXDataModel: INotifyPropertyChanged {
 
-        List<int> UnacceptableMUs = new List<int>();
-
         private List<RawDataChannel> rawChannels;
         private List<TELLEMEXSensorData> sensordatalist;
 
@@ -54,7 +52,7 @@ namespace SummaryApp{
             }
             set {
                 rawChannels = value;
-                OnPropertyChanged("RawDataChannels");
+                OnPropertyChanged("RawChannels");
             }
         }
         public List<TimeSpanDataChannel> TimeSpanChannels {
@@ -127,14 +125,14 @@ namespace SummaryApp{
                     Model.SensorData[sensorId].DecompChannelCount = Model.Reader.ReadIntValueParameter((TELLEMEX.TELLEMEXIntValueParameter)param, (int)param.ParameterByteSize, 0);
                 }
                 else if (name.Contains("MUaccuracy")) {
-                    if (!Model.SensorData[sensorId].MotorUnitShapes.ContainsKey(sensorId)) {
+                    if (!Model.SensorData[sensorId].MotorUnitAccuracies.ContainsKey(sensorId)) {
                         List<float> acc = Model.Reader.ReadFloatValueParameter((TELLEMEX.TELLEMEXFloatValueParameter)param, (int)param.ParameterByteSize, 0);
                         List<float> newAcc = new List<float>();
                         // Example with a threshold of 0.8 and accuracies [0.9, 0.5, 0.85]: index 1
-                        // goes to UnacceptableMUs and newAcc becomes [0.9, 0.85].
+                        // goes to this sensor's UnacceptableMUs and newAcc becomes [0.9, 0.85].
                         for (int i = 0; i < acc.Count; i++) {
                             if(acc[i] < accuracyThreshold) {
-                                UnacceptableMUs.Add(i);
+                                Model.SensorData[sensorId].UnacceptableMUs.Add(i);
                             }
                             else {
                                 newAcc.Add(acc[i]);
@@ -147,7 +145,7 @@ namespace SummaryApp{
                     // The motor unit id is the fourth underscore-separated token of the original
                     // name. Names with fewer tokens throw here.
                     int muId = int.Parse(strs[3]);
-                    if (!UnacceptableMUs.Contains(muId)) {
+                    if (!Model.SensorData[sensorId].UnacceptableMUs.Contains(muId)) {
                         // The first channel seen for a unit creates its shape list and sets its
                         // peak and representative waveform. Later channels of the same unit are
                         // appended in the else branch.
@@ -196,7 +194,7 @@ namespace SummaryApp{
                     // The unit id is the last underscore token of the original name. A duplicate
                     // entry for the same unit is ignored, and the first one read wins.
                     int muId = int.Parse(strs.Last());
-                    if (!UnacceptableMUs.Contains(muId) &&
+                    if (!Model.SensorData[sensorId].UnacceptableMUs.Contains(muId) &&
                         !Model.SensorData[sensorId].UnusedMUfiringtimes.ContainsKey(muId)) {
                         Model.SensorData[sensorId].UnusedMUfiringtimes.Add(muId, Model.Reader.ReadFloatValueParameter((TELLEMEX.TELLEMEXFloatValueParameter)param, (int)param.ParameterByteSize, 0));
                     }
@@ -204,14 +202,14 @@ namespace SummaryApp{
                 }
                 else if (name.Contains("valMUfiringtimes")) {
                     int muId = int.Parse(strs.Last());
-                    if (!UnacceptableMUs.Contains(muId) &&
+                    if (!Model.SensorData[sensorId].UnacceptableMUs.Contains(muId) &&
                         !Model.SensorData[sensorId].MotorUnitValidFiringTimes.ContainsKey(muId)) {
                         Model.SensorData[sensorId].MotorUnitValidFiringTimes.Add(muId, Model.Reader.ReadFloatValueParameter((TELLEMEX.TELLEMEXFloatValueParameter)param, (int)param.ParameterByteSize, 0));
                     }
                 }
                 else if (name.Contains("MUfiringtimes")) { 
                     int muId = int.Parse(strs.Last());
-                    if (!UnacceptableMUs.Contains(muId) &&
+                    if (!Model.SensorData[sensorId].UnacceptableMUs.Contains(muId) &&
                         !Model.SensorData[sensorId].MotorUnitFiringTimes.ContainsKey(muId)) {
                         Model.SensorData[sensorId].MotorUnitFiringTimes.Add(muId, Model.Reader.ReadFloatValueParameter((TELLEMEX.TELLEMEXFloatValueParameter)param, (int)param.ParameterByteSize, 0));
                     }
@@ -266,7 +264,7 @@ namespace SummaryApp{
                         // If the last token is not a number, int.Parse throws and the catch branch
                         // handles the name as a plain sensor channel.
                         var muId = int.Parse(strs.Last());
-                        if (!UnacceptableMUs.Contains(muId)) {
+                        if (!Model.SensorData[sensorId].UnacceptableMUs.Contains(muId)) {
                             // Channels with the same label get suffixes A, B, C and so on, in the
                             // order they are read, so each name stays unique within the sensor.
                             // Example: a third "MUfiringrate" becomes "MUfiringrate C".
@@ -567,6 +565,7 @@ namespace SummaryApp{
         public Dictionary<int, List<float>> UnusedMUfiringtimes = new Dictionary<int, List<float>>();
         public List<ChannelInformation> Channels = new List<ChannelInformation>();
         public Dictionary<int, List<float>> RepresentativeMUAPwaveform = new Dictionary<int, List<float>>();
+        public List<int> UnacceptableMUs = new List<int>();
     }
 
     public class ChannelInformation {

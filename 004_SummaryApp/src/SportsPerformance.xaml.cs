@@ -51,6 +51,7 @@ namespace SummaryApp
         private int _currentIntervalLabel_int;
         GroupFile CurrentFileWorkspaceSettings;
         string LastSuccessfullyOpenedFile;
+        GroupFile LastSuccessfulWorkspaceSettings;
         public SportsPerformance()
         {
             this.InitializeComponent();
@@ -341,8 +342,10 @@ namespace SummaryApp
             sensorSelector.SelectionClosed += new System.EventHandler(this.SensorSelector_SelectionClosed);
             sensorSelector.WindowStyle = WindowStyle.None;
             // The sensor dialog is modal. SENSOR_TAG is set by the button handler before the
-            // charts below read it.
+            // charts below read it. Closing it without a choice has put the landing page here.
             sensorSelector.ShowDialog();
+            if (!MainWindowProperties.ContentGrid.Children.Contains(this))
+                return;
             try
             {
                 MainChart = new FiringRatesChart(_TellemexDataModel);
@@ -351,6 +354,7 @@ namespace SummaryApp
             catch
             {
                 HelpBox.InvalidFile();
+                CurrentFileWorkspaceSettings = LastSuccessfulWorkspaceSettings;
                 if(LastSuccessfullyOpenedFile != null)
                 {
                     processTELLEMEXData(LastSuccessfullyOpenedFile);
@@ -363,6 +367,7 @@ namespace SummaryApp
             // Recorded only after the chart was built, so the fallback above never recurses on a
             // file that itself fails.
             LastSuccessfullyOpenedFile = filename;
+            LastSuccessfulWorkspaceSettings = CurrentFileWorkspaceSettings;
             _CurrentFileName = Path.GetFileName(filename);
             // All per-file state is reset here, so labels restart at "A" and the boundary
             // calculation only sees intervals from this file.
@@ -516,11 +521,12 @@ namespace SummaryApp
                     reportName = "MotorUnitAssessment";
                 }
 
-                string reportFolder = FileUtility.GenereateReportFolder(reportName) + "/";
+                string reportFolder = FileUtility.GenereateReportFolder(reportName);
                 if (reportFolder == null)
                 {
                     return;
                 }
+                reportFolder += "/";
                 var MainImagePath = reportFolder + "/" + "images" + "/SP_MainData.png";
                 var MUAP_ActivationProfileImagePath = reportFolder + "/" + "images" + "/SP_MUAP_ActivationProfile.png";
                 var MUAP_PerformanceIndexImagePath = reportFolder + "/" + "images" + "/SP_MUAP_PerformanceIndices.png";
@@ -531,6 +537,7 @@ namespace SummaryApp
                     HwndSourceHook = FileUtility.ApplicationMessageFilter
                 });
                 
+                try
                 {
                     var firingChart = regressionPlotControl.plot_RegressionPlot.Clone() as SfChart;
                     firingChart.FontSize = 48;
@@ -592,11 +599,14 @@ namespace SummaryApp
                         };
                         this.popup_ReportInfo.IsOpen = false;
                         SportsPerformancePDF.GeneratePDF(reportFolder + reportName + ".pdf", "Sports Performance", control_ReportInfo.strinput_OperatorName, control_ReportInfo.strinput_SubjectName, control_ReportInfo.strinput_MuscleName, _CurrentFileName, imagesDic);
-                        // The hook is removed and the source disposed only after all three images
-                        // are saved and the PDF is generated.
-                        hwndSource.RemoveHook(FileUtility.ApplicationMessageFilter);
-                        hwndSource.Dispose();
                     }
+                }
+                finally
+                {
+                    // The hook is removed and the source disposed after all three images are saved
+                    // and the PDF is generated, or when one of them fails.
+                    hwndSource.RemoveHook(FileUtility.ApplicationMessageFilter);
+                    hwndSource.Dispose();
                 }
             }
         }

@@ -186,9 +186,10 @@ namespace SummaryApp
         public void clk_ShowMUAPData(object sender, EventArgs e)
         {
             plot_RawDataPlot.Visibility = Visibility.Collapsed;
-            // Only the visible chart carries a zoom/pan behaviour. The hidden chart's behaviour is
-            // dropped and a fresh one is added to the shown chart.
+            // Only the visible chart carries a zoom/pan behaviour. Both charts' behaviours are
+            // dropped and one fresh one is added to the shown chart.
             plot_RawDataPlot.Behaviors.Clear();
+            plot_FiringRatePlot.Behaviors.Clear();
 
             plot_FiringRatePlot.Visibility = Visibility.Visible;
             ChartZoomPanBehavior behavior = new ChartZoomPanBehavior
@@ -204,6 +205,7 @@ namespace SummaryApp
         {
             plot_FiringRatePlot.Visibility = Visibility.Collapsed;
             plot_FiringRatePlot.Behaviors.Clear();
+            plot_RawDataPlot.Behaviors.Clear();
 
             plot_RawDataPlot.Visibility = Visibility.Visible;
             ChartZoomPanBehavior behavior2 = new ChartZoomPanBehavior

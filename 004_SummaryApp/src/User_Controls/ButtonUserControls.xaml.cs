@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Diagnostics;
 using System.IO;
+using SummaryApp.Utility;
 
 namespace SummaryApp.User_Controls
 {
@@ -86,9 +87,16 @@ namespace SummaryApp.User_Controls
         private void clk_OpenNeuromapDecomposition(object sender, EventArgs e)
         {
             // The path is built from the current working directory, not the executable's folder,
-            // so it depends on where the process was started. Process.Start throws if the file is
-            // not found.
-            Process.Start(Directory.GetParent(Directory.GetCurrentDirectory()).FullName + "/Neuromap/Neuromap.exe");
+            // so it depends on where the process was started. A launch failure is reported as
+            // missing software, as on the landing page.
+            try
+            {
+                Process.Start(Directory.GetParent(Directory.GetCurrentDirectory()).FullName + "/Neuromap/Neuromap.exe");
+            }
+            catch
+            {
+                HelpBox.NoSoftware();
+            }
         }
     }
 }
