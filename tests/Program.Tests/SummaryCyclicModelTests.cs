@@ -115,6 +115,19 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void OnOffWindowWithoutSourceSamplesIsNotACycle()
+        {
+            // A 10 Hz source and a 100 Hz reference that is high from 0.52 to 0.55 s, between two source samples.
+            SummaryCyclicOnOffChannel channel = new SummaryCyclicOnOffChannel(Guid.NewGuid(), 0, 1, 10, 100, "EMG 1", 0, 5, 0, 1, 1, "mV");
+            List<SummaryDataPoint> source = Enumerable.Range(0, 10).Select(k => new SummaryDataPoint(ShpfTests.Start.AddSeconds(k / 10.0), 1)).ToList();
+            List<SummaryDataPoint> reference = Enumerable.Range(0, 100).Select(k => new SummaryDataPoint(ShpfTests.Start.AddSeconds(k / 100.0), k >= 52 && k < 55 ? 1 : -1)).ToList();
+
+            channel.ReadData(source, reference, ShpfTests.Start, ShpfTests.Start.AddSeconds(1));
+
+            Assert.Equal(0, channel.TotalCount);
+        }
+
+        [Fact]
         public void TriggerFilterMakesEveryOtherChannelAnOnSetSource()
         {
             using (TempFolder temp = new TempFolder())
