@@ -139,7 +139,7 @@ namespace TELLEMEX
 
         public TELLEMEXChannelParameter(int hardwareChannel, double externalGain, double externalOffset, double internalGain, double internalOffset,
             Int64 requestedNumberOfSamples, int dataIndex, double rangeMin, double rangeMax, double perChannelSampleRate, double requestedPerChannelSampleRate,
-            double perChannelBaseFrequencyDivider, int physicalChannelNum, int systemChannelNum, bool logThisChannel, bool userSensorValues, int assignedTimeChannelIndex,
+            double perChannelBaseFrequencyDivider, int physicalChannelNum, int systemChannelNum, bool logThisChannel, bool useSensorValues, int assignedTimeChannelIndex,
             double timeIncrement, int channelWidth, string name, string unit, string internalName, Global.HpfChannelType channelType, Global.ChannelDataType dataType, string startTrigger, string stopTrigger, string startTime) : base(name)
         {
             // The size and buffer must be set before any property setter runs, because every
@@ -172,7 +172,7 @@ namespace TELLEMEX
             PhysicalChannelNumber = physicalChannelNum;
             SystemChannelNumber = systemChannelNum;
             LogThisChannel = logThisChannel;
-            UseSensorValues = userSensorValues;
+            UseSensorValues = useSensorValues;
             AssignedTimeChannelIndex = assignedTimeChannelIndex;
             TimeIncrement = timeIncrement;
             ChannelWidth = channelWidth;

@@ -26,7 +26,7 @@ namespace TELLEMEX
         private const int HEADER_RANGE_X_MIN = 72;
         private const int HEADER_BAR_SIZE = 80;
         private const int HEADER_MAX_FILL_DISPERSION = 84;
-        private const int HEADER_FRAME_COUNT = 88;
+        internal const int HEADER_FRAME_COUNT = 88;
         private const int HEADER_STRING_LENGTHS = 92;
         private const int HEADER_FIXED_SIZE = 100;
 

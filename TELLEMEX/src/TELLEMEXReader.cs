@@ -211,37 +211,39 @@ namespace TELLEMEX
             {
                 case TELLEMEXParameterType.Channel:
                     {
+                        Int32 hardwareChannel = ReadInt32();
+                        double externalGain = ReadDouble();
+                        double externalOffset = ReadDouble();
+                        double internalGain = ReadDouble();
+                        double internalOffset = ReadDouble();
+                        Int64 requestedNumberOfSamples = ReadInt64();
+                        Int32 dataIndex = ReadInt32();
+                        double rangeMin = ReadDouble();
+                        double rangeMax = ReadDouble();
+                        double perChannelSampleRate = ReadDouble();
+                        double requestedPerChannelSampleRate = ReadDouble();
+                        double perChannelBaseFrequencyDivider = ReadDouble();
+                        Int32 physicalChannelNumber = ReadInt32();
+                        Int32 systemChannelNumber = ReadInt32();
+                        bool logThisChannel = ReadBool();
+                        bool useSensorValues = ReadBool();
+                        Int32 assignedTimeChannelIndex = ReadInt32();
+                        double timeIncrement = ReadDouble();
                         Int32 channelWidth = ReadInt32();
-                        double yScaleVal = ReadDouble();
-                        double yScaleOffset = ReadDouble();
-                        double yMin = ReadDouble();
-                        double yMax = ReadDouble();
-                        Int64 unknown1 = ReadInt64();
-                        Int32 unknown2 = ReadInt32();
-                        double unknown3 = ReadDouble();
-                        double unknown4 = ReadDouble();
-                        double unknown5 = ReadDouble();
-                        double unknown6 = ReadDouble();
-                        double unknown7 = ReadDouble();
-                        Int32 unknown8 = ReadInt32();
-                        Int32 unknown9 = ReadInt32();
-                        bool unknown10 = ReadBool();
-                        bool unknown11 = ReadBool();
-                        Int32 unknown12 = ReadInt32();
-                        double unknown13 = ReadDouble();
-                        Int32 unknown14 = ReadInt32();
-                        HpfChannelType unknown15 = (HpfChannelType)ReadByte();
+                        HpfChannelType channelType = (HpfChannelType)ReadByte();
                         ChannelDataType dataType = (ChannelDataType)ReadByte();
-                        string unknown16 = ReadString(TELLEMEXParameter.STRING_BUFFER_SIZE).Trim();
-                        string unknown17 = ReadString(TELLEMEXParameter.STRING_BUFFER_SIZE).Trim();
-                        string unknown18 = ReadString(TELLEMEXParameter.STRING_BUFFER_SIZE).Trim();
                         string unit = ReadString(TELLEMEXParameter.STRING_BUFFER_SIZE).Trim();
-                        string unknown19 = ReadString(TELLEMEXParameter.STRING_BUFFER_SIZE).Trim();
+                        string internalName = ReadString(TELLEMEXParameter.STRING_BUFFER_SIZE).Trim();
+                        string startTrigger = ReadString(TELLEMEXParameter.STRING_BUFFER_SIZE).Trim();
+                        string stopTrigger = ReadString(TELLEMEXParameter.STRING_BUFFER_SIZE).Trim();
+                        string startTime = ReadString(TELLEMEXParameter.STRING_BUFFER_SIZE).Trim();
 
-                        return new TELLEMEXChannelParameter(channelWidth, yScaleVal, yScaleOffset, yMin, yMax, unknown1, unknown2, unknown3,
-                                                        unknown4, unknown5, unknown6, unknown7, unknown8, unknown9, unknown10, unknown11,
-                                                        unknown12, unknown13, unknown14, name,
-                                                        unknown16, unknown17, unknown15, dataType, unknown18, unit, unknown19);
+                        return new TELLEMEXChannelParameter(hardwareChannel, externalGain, externalOffset, internalGain, internalOffset,
+                                                        requestedNumberOfSamples, dataIndex, rangeMin, rangeMax, perChannelSampleRate,
+                                                        requestedPerChannelSampleRate, perChannelBaseFrequencyDivider, physicalChannelNumber,
+                                                        systemChannelNumber, logThisChannel, useSensorValues, assignedTimeChannelIndex,
+                                                        timeIncrement, channelWidth, name,
+                                                        unit, internalName, channelType, dataType, startTrigger, stopTrigger, startTime);
                     }
                 case TELLEMEXParameterType.FloatList:
                     TELLEMEXFloatValueParameter floatValueParam = new TELLEMEXFloatValueParameter(name, new List<float>(), next);

@@ -66,8 +66,8 @@ namespace TELLEMEX
 
         public void UpdateHeader()
         {
-            // Seek to the offset in the header where frame count is written (88, where the reader reads it)
-            _stream.Seek(88, SeekOrigin.Begin);
+            // Seek to the offset in the header where frame count is written
+            _stream.Seek(TELLEMEXHeader.HEADER_FRAME_COUNT, SeekOrigin.Begin);
 
             byte[] count = GetInt32Bytes(_frameCount);
             _stream.Write(count, 0, count.Length);
