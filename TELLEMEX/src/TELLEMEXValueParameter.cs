@@ -48,8 +48,7 @@ namespace TELLEMEX
         /// </summary>
         public bool WriteParameterHeader()
         {
-            byte[] parameterHeadBytes;
-            parameterHeadBytes = new byte[TELLEMEXParameter.CUSTOM_PARAMETER_START];
+            byte[] parameterHeadBytes = new byte[TELLEMEXParameter.CUSTOM_PARAMETER_START];
 
             // set Parameter Type
             parameterHeadBytes[TELLEMEXParameter.PARAMETER_TYPE] = (byte)this.ParameterType;
@@ -88,8 +87,7 @@ namespace TELLEMEX
             try
             {
                 tempParameterStream.Seek(TELLEMEXParameter.PARAMETER_SIZE, SeekOrigin.Begin);
-                byte[] bytes;
-                bytes = BitConverter.GetBytes(_parameterSize);
+                byte[] bytes = BitConverter.GetBytes(_parameterSize);
 
                 // SET PARAMETER SIZE
                 tempParameterStream.Write(bytes, 0, bytes.Length);
