@@ -424,7 +424,7 @@ namespace Shpf
             int physicalChannelNum,					// 物理通道
             int systemChannelNum,						// 系统层通道
             bool logThisChannel,						// 是否采样
-            bool userSensorValues,					// 读取传感器阈值
+            bool useSensorValues,					// 读取传感器阈值
             int assignedTimeChannelIndex,				// 时间通道索引
             double timeIncrement,						// 采样点的时间增量
             int channelWidth,							// 一帧中每个通道采样的个数
@@ -478,7 +478,7 @@ namespace Shpf
             PhysicalChannelNumber = physicalChannelNum;
             SystemChannelNumber = systemChannelNum;
             LogThisChannel = logThisChannel;
-            UseSensorValues = userSensorValues;
+            UseSensorValues = useSensorValues;
             AssignedTimeChannelIndex = assignedTimeChannelIndex;
             TimeIncrement = timeIncrement;
             ChannelWidth = channelWidth;
@@ -493,7 +493,7 @@ namespace Shpf
             StopTriggerOffset = _stopTriggerOffset;
             StartTimeOffset = _startTimeOffset;
             // 复制字符串
-            int offset = (int)PARAMETER_FIXED_SIZE;
+            int offset = PARAMETER_FIXED_SIZE;
             // GetBytes is called again here, so the copy length comes from the byte-cast count
             // computed above, not from the encoded array length.
             Array.Copy(Encoding.UTF8.GetBytes(name), 0, _data, offset, _nameOffset);
@@ -507,7 +507,6 @@ namespace Shpf
             Array.Copy(Encoding.UTF8.GetBytes(stopTrigger), 0, _data, offset, _stopTriggerOffset);
             offset += _stopTriggerOffset;
             Array.Copy(Encoding.UTF8.GetBytes(startTime), 0, _data, offset, _startTimeOffset);
-            offset += _nameOffset;
         }
 
         /// <summary>

@@ -93,7 +93,7 @@ namespace Shpf
         private readonly int HEADER_OPERATORID = 80;         //C++ OperatorIDオフセット
         private readonly int HEADER_CHANNELNUM = 88;         //C++ ChannelNumオフセット
         private readonly int HEADER_SAMPLE_NUM_PERFRAME = 92; //C++ SampleNumPerFrameオフセット
-        private readonly int HEADER_TOTAL_FRAMES = 96;       //C++ TotalFramesオフセット
+        internal const int HEADER_TOTAL_FRAMES = 96;       //C++ TotalFramesオフセット
         private readonly int HEADER_RECORDDATE = 100;         //C++ RecordDateオフセット
         private readonly int HEADER_TEST_RUN = 101;           //C++ TestRunオフセット
         private readonly int HEADER_SET_RUN = 102;            //C++ SetRunオフセット
@@ -120,7 +120,7 @@ namespace Shpf
         /// <returns></returns>    
         protected byte FileType
         {
-            get { return (byte)_data[HEADER_FILE_KEY]; }
+            get { return _data[HEADER_FILE_KEY]; }
             private set { _data[HEADER_FILE_KEY] = value; }
         }
 

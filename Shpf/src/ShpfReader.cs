@@ -88,26 +88,26 @@ namespace Shpf
             // Offset 3. The size is taken from the file rather than from the bytes consumed here.
             int headerSize = ReadInt32();
 
-            int headerOption = ReadInt32();
+            int headerOffset = ReadInt32();
 
-            ShpfDataSource sourceOfData = (ShpfDataSource)ReadByte();
+            ShpfDataSource dataSource = (ShpfDataSource)ReadByte();
 
-            long startHoursEpoch = ReadInt64();
-            long startMillisecondsEpoch = ReadInt64();
+            long chunkID = ReadInt64();
+            long chunkSize = ReadInt64();
 
-            int machineTemperature = ReadInt32();
+            int creatorID = ReadInt32();
 
-            long time_of_CPU_clock_at_data_start = ReadInt64();
-            long time_of_CPU_clock_at_dataframe_start = ReadInt64();
-            long time_of_FPGA_clock_at_data_start = ReadInt64();
-            long time_of_FPGA_clock_at_dataframe_start = ReadInt64();
-            long time_of_Machine_clock_at_data_start = ReadInt64();
-            long time_of_Machine_clock_at_dataframe_start = ReadInt64();
-            long dataframe_number_of_first_dataframe = ReadInt64();
+            long version = ReadInt64();
+            long indexChunkOffset = ReadInt64();
+            long testRunID = ReadInt64();
+            long setRunID = ReadInt64();
+            long repRunID = ReadInt64();
+            long subjectID = ReadInt64();
+            long operatorID = ReadInt64();
 
-            int version = ReadInt32();
+            int channelNum = ReadInt32();
 
-            int extended_header_size = ReadInt32();
+            int samplePerFrame = ReadInt32();
 
             // Offset 96: 3 bytes, 2 ints, 1 byte, 9 longs and 2 ints come before it (3 + 8 + 1 +
             // 72 + 12).
@@ -115,30 +115,30 @@ namespace Shpf
             _totalFrames = totalFrameCount;
 
             // Lengths are single bytes, so each string is at most 255 UTF-8 bytes, not characters.
-            byte machineSettingsStringLength = ReadByte();
-            byte rfSettingsStringLength = ReadByte();
-            byte dataSourceInfoStringLength = ReadByte();
-            byte computerUserInfoStringLength = ReadByte();
-            byte operatorInfoStringLength = ReadByte();
-            byte descriptionStringLength = ReadByte();
-            byte setupDescriptionStringLength = ReadByte();
-            byte reservedStringLength = ReadByte();
+            byte recordDateLength = ReadByte();
+            byte testRunNameLength = ReadByte();
+            byte setRunNameLength = ReadByte();
+            byte repRunNameLength = ReadByte();
+            byte testConfigNameLength = ReadByte();
+            byte subjectNameLength = ReadByte();
+            byte operatorNameLength = ReadByte();
+            byte commentsLength = ReadByte();
 
-            string machineSettingsInfo = ReadString(machineSettingsStringLength);
-            string rfSettingsInfo = ReadString(rfSettingsStringLength);
-            string dataSourceInfo = ReadString(dataSourceInfoStringLength);
-            string computerUserInfo = ReadString(computerUserInfoStringLength);
-            string operatorInfo = ReadString(operatorInfoStringLength);
-            string description = ReadString(descriptionStringLength);
-            string setupDescription = ReadString(setupDescriptionStringLength);
-            string reservedInfo = ReadString(reservedStringLength);
+            string recordDate = ReadString(recordDateLength);
+            string testRunName = ReadString(testRunNameLength);
+            string setRunName = ReadString(setRunNameLength);
+            string repRunName = ReadString(repRunNameLength);
+            string testConfigName = ReadString(testConfigNameLength);
+            string subjectName = ReadString(subjectNameLength);
+            string operatorName = ReadString(operatorNameLength);
+            string comments = ReadString(commentsLength);
 
-            _header = new ShpfHeader(processorType, sourceOfData, startHoursEpoch, startMillisecondsEpoch, machineTemperature,
-                time_of_CPU_clock_at_data_start, time_of_CPU_clock_at_dataframe_start, time_of_FPGA_clock_at_data_start,
-                time_of_FPGA_clock_at_dataframe_start, time_of_Machine_clock_at_data_start, time_of_Machine_clock_at_dataframe_start,
-                dataframe_number_of_first_dataframe, version, extended_header_size, totalFrameCount,
-                machineSettingsInfo, rfSettingsInfo, dataSourceInfo, computerUserInfo, operatorInfo, description,
-                setupDescription, reservedInfo);
+            _header = new ShpfHeader(processorType, dataSource, chunkID, chunkSize, creatorID,
+                version, indexChunkOffset, testRunID,
+                setRunID, repRunID, subjectID,
+                operatorID, channelNum, samplePerFrame, totalFrameCount,
+                recordDate, testRunName, setRunName, repRunName, testConfigName, subjectName,
+                operatorName, comments);
 
             _dataOffset += headerSize;
         }
@@ -178,35 +178,35 @@ namespace Shpf
             byte type = ReadByte();
             byte sectionType = ReadByte();
 
-            int sizeOfParameter = ReadInt32();
-            int containerBlockSpan = ReadInt32();
-            int channelWidth = ReadInt32();
+            int parameterOffset = ReadInt32();
+            int parameterSize = ReadInt32();
+            int hardwareChannel = ReadInt32();
 
-            double maxValueALog = ReadDouble();
-            double minValueALog = ReadDouble();
-            double maxValueb = ReadDouble();
-            double minValueb = ReadDouble();
+            double externalGain = ReadDouble();
+            double externalOffset = ReadDouble();
+            double internalGain = ReadDouble();
+            double internalOffset = ReadDouble();
 
-            long numberOFSamples = ReadInt64();
+            long requestedNumberOfSamples = ReadInt64();
 
-            int frameIndex = ReadInt32();
+            int dataIndex = ReadInt32();
 
-            double findAlog = ReadDouble();
-            double findBlog = ReadDouble();
-            double scale = ReadDouble();
-            double offset = ReadDouble();
-            double auxValue = ReadDouble();
+            double rangeMin = ReadDouble();
+            double rangeMax = ReadDouble();
+            double perChannelSampleRate = ReadDouble();
+            double requestedPerChannelSampleRate = ReadDouble();
+            double perChannelBaseFrequencyDivider = ReadDouble();
 
-            int availableTime = ReadInt32();
-            int offsetTime = ReadInt32();
+            int physicalChannelNum = ReadInt32();
+            int systemChannelNum = ReadInt32();
 
             // Any nonzero byte reads as true.
-            bool dataIsPresent = ReadBool();
-            bool dataStartEndTiming = ReadBool();
+            bool logThisChannel = ReadBool();
+            bool useSensorValues = ReadBool();
 
-            int maximumTimeBetweenSamples = ReadInt32();
-            double seedValue = ReadDouble();
-            int gainCode = ReadInt32();
+            int assignedTimeChannelIndex = ReadInt32();
+            double timeIncrement = ReadDouble();
+            int channelWidth = ReadInt32();
 
             // Casting a byte to an enum does not validate it, so unknown codes pass through as
             // numbers.
@@ -214,23 +214,23 @@ namespace Shpf
             ChannelDataType channelDataType = (ChannelDataType)ReadByte();
 
             byte nameLength = ReadByte();
-            byte unitsLength = ReadByte();
-            byte displayFormatLength = ReadByte();
-            byte reserveStringLength3 = ReadByte();
-            byte reserveStringLength4 = ReadByte();
-            byte reserveStringLength5 = ReadByte();
+            byte unitLength = ReadByte();
+            byte internalNameLength = ReadByte();
+            byte startTriggerLength = ReadByte();
+            byte stopTriggerLength = ReadByte();
+            byte startTimeLength = ReadByte();
 
             String name = ReadString(nameLength);
-            String units = ReadString(unitsLength);
-            String displayFormat = ReadString(displayFormatLength);
-            String reserve3 = ReadString(reserveStringLength3);
-            String reserve4 = ReadString(reserveStringLength4);
-            String reserve5 = ReadString(reserveStringLength5);
+            String unit = ReadString(unitLength);
+            String internalName = ReadString(internalNameLength);
+            String startTrigger = ReadString(startTriggerLength);
+            String stopTrigger = ReadString(stopTriggerLength);
+            String startTime = ReadString(startTimeLength);
 
-            ShpfChannelParameter param = new ShpfChannelParameter(channelWidth, maxValueALog, minValueALog, maxValueb, minValueb, numberOFSamples, frameIndex,
-                findAlog, findBlog, scale, offset, auxValue, availableTime, offsetTime, dataIsPresent, dataStartEndTiming,
-                maximumTimeBetweenSamples, seedValue, gainCode, name, units, displayFormat, channelType, channelDataType,
-                reserve3, reserve4, reserve5);
+            ShpfChannelParameter param = new ShpfChannelParameter(hardwareChannel, externalGain, externalOffset, internalGain, internalOffset, requestedNumberOfSamples, dataIndex,
+                rangeMin, rangeMax, perChannelSampleRate, requestedPerChannelSampleRate, perChannelBaseFrequencyDivider, physicalChannelNum, systemChannelNum, logThisChannel, useSensorValues,
+                assignedTimeChannelIndex, timeIncrement, channelWidth, name, unit, internalName, channelType, channelDataType,
+                startTrigger, stopTrigger, startTime);
 
             return param;
         }
@@ -250,7 +250,7 @@ namespace Shpf
                 }
             }
 
-            _baseSampleRate = (float)maxChannelWidth;
+            _baseSampleRate = maxChannelWidth;
             _lastAvailableTime = maxChannelWidth * _totalFrames;
         }
 

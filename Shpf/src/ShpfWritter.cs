@@ -66,7 +66,7 @@ namespace Shpf
         {
             // Offset 96 holds the header's frame count. Afterwards the stream sits at 100, so seek
             // to the end before writing more frames.
-            _stream.Seek(96, SeekOrigin.Begin); //Specific location of Header
+            _stream.Seek(ShpfHeader.HEADER_TOTAL_FRAMES, SeekOrigin.Begin);
 
             byte[] bytes = GetInt32Bytes(_frameCount);
             _stream.Write(bytes, 0, bytes.Length);
