@@ -158,7 +158,6 @@ namespace HPF
         /// <returns></returns>
         public float[] ReadData(int chan, int time1, int time2)
         {
-            float[] dataout;
             // Builds a single cache request for the range time1 to time2 on one channel. time2 is
             // the end time, not a sample count.
             DF.SignalCache.CacheEntry cd = new DF.SignalCache.CacheEntry();
@@ -179,7 +178,7 @@ namespace HPF
             bool canUseForward;
             // The file manager fills cd.Data. The canUseForward result is not used.
             this.mHpfManager.ReadData(cd, out canUseForward);
-            dataout = new float[cd.Data.Length];
+            float[] dataout = new float[cd.Data.Length];
             // The samples are copied into a new array, so the caller never holds the cache entry's
             // own buffer.
             System.Array.Copy(cd.Data, dataout, cd.Data.Length);

@@ -103,13 +103,9 @@ namespace HPF
             }
             else
             {
-                // This array is replaced on the next line by the one ReadData returns, so only
-                // that result decides the length.
-                float[] data = new float[SampleNumber[chIdx]];
                 // Reads from the file's first available time up to the channel's last available
                 // time, as captured in the constructor.
-                data = HPFObject.ReadData(chIdx, HPFObject.GetFirstAvailableTime(), SampleNumber[chIdx]);
-                return data;
+                return HPFObject.ReadData(chIdx, HPFObject.GetFirstAvailableTime(), SampleNumber[chIdx]);
             }
             
         }
@@ -128,23 +124,19 @@ namespace HPF
         /// </summary>
         public int GetFirstAvailibleTime()
         {
-            var value = HPFObject.GetFirstAvailableTime();
-            return value;
+            return HPFObject.GetFirstAvailableTime();
         }
         public int GetFirstAvailableTime()
         {
-            var value = HPFObject.GetFirstAvailableTime();
-            return value;
+            return HPFObject.GetFirstAvailableTime();
         }
         public int GetLastAvailibleTime()
         {
-            var value = HPFObject.GetLastAvailableTime();
-            return value;
+            return HPFObject.GetLastAvailableTime();
         }
         public int GetLastAvailableTime()
         {
-            var value = HPFObject.GetLastAvailableTime();
-            return value;
+            return HPFObject.GetLastAvailableTime();
         }
         public int GetChannelCount()
         {
@@ -168,8 +160,7 @@ namespace HPF
         /// </summary>
         public double GetRequestedPerChannelSampleRate(int chanIdx)
         {
-            var value = HPFObject.GetRequestedPerChannelSampleRate(chanIdx);
-            return value;
+            return HPFObject.GetRequestedPerChannelSampleRate(chanIdx);
         }
         public double GetChannelExternalGain(int chanIdx)
         {
@@ -177,88 +168,71 @@ namespace HPF
         }
         public double GetChannelInternalGain(int chanIdx)
         {
-            var value = HPFObject.GetChannelInternalGain(chanIdx);
-            return value;
+            return HPFObject.GetChannelInternalGain(chanIdx);
         }
         public double GetChannelExternalOffset(int chanIdx)
         {
-            var value = HPFObject.GetChannelExternalOffset(chanIdx);
-            return value;
+            return HPFObject.GetChannelExternalOffset(chanIdx);
         }
         public double GetChannelInternalOffset(int chanIdx)
         {
-            var value = HPFObject.GetChannelInternalOffset(chanIdx);
-            return value;
+            return HPFObject.GetChannelInternalOffset(chanIdx);
         }
         public int GetChannelPhysicalChannel(int chanIdx)
         {
-            var value = HPFObject.GetChannelPhysicalChannel(chanIdx);
-            return value;
+            return HPFObject.GetChannelPhysicalChannel(chanIdx);
         }
         public int GetChannelSystemChannel(int chanIdx)
         {
-            var value = HPFObject.GetChannelSystemChannel(chanIdx);
-            return value;
+            return HPFObject.GetChannelSystemChannel(chanIdx);
         }
         public string GetStartTrigger(int chanIdx)
         {
-            var value = HPFObject.GetStartTrigger(chanIdx);
-            return value;
+            return HPFObject.GetStartTrigger(chanIdx);
         }
         public string GetStopTrigger(int chanIdx)
         {
-            var value = HPFObject.GetStopTrigger(chanIdx);
-            return value;
+            return HPFObject.GetStopTrigger(chanIdx);
         }
         public long GetRequestedNumberOfSamples(int chanIdx)
         {
-            var value = HPFObject.GetRequestedNumberOfSamples(chanIdx);
-            return value;
+            return HPFObject.GetRequestedNumberOfSamples(chanIdx);
         }
         public System.Drawing.Color GetChannelColor(int chanIdx)
         {
-            var value = HPFObject.GetChannelColor(chanIdx);
-            return value;
+            return HPFObject.GetChannelColor(chanIdx);
         }
         public string GetRecordingDate()
         {
-            var value = HPFObject.GetRecordingDate();
-            return value;
+            return HPFObject.GetRecordingDate();
         }
         public string GetTestRunName()
         {
-            var value = HPFObject.GetTestRunName();
-            return value;
+            return HPFObject.GetTestRunName();
         }
         public string GetSetRunName()
         {
-            var value = HPFObject.GetSetRunName();
-            return value;
+            return HPFObject.GetSetRunName();
         }
         public string GetRepRunName()
         {
-            var value = HPFObject.GetRepRunName();
-            return value;
+            return HPFObject.GetRepRunName();
         }
         public string GetTestConfigName()
         {
-            var value = HPFObject.GetTestConfigName();
-            return value;
+            return HPFObject.GetTestConfigName();
         }
         public string GetSubjectName()
         {
-            var value = HPFObject.GetSubjectName();
-            return value;
+            return HPFObject.GetSubjectName();
         }
         public string GetOperatorName()
         {
-            var value = HPFObject.GetOperatorName();
-            return value;
+            return HPFObject.GetOperatorName();
         }
         public string GetComments()
         {
-            var value = HPFObject.GetComments();
-            return value;
+            return HPFObject.GetComments();
         }
         /// <summary>
         /// Delegates to the file, so the value is computed again and is not the cached SampleNumber
@@ -266,13 +240,11 @@ namespace HPF
         /// </summary>
         public int GetChannelLastAvailibleTime(int chanIdx)
         {
-            var value = HPFObject.GetChannelLastAvailibleTime(chanIdx);
-            return value;
+            return HPFObject.GetChannelLastAvailibleTime(chanIdx);
         }
         public int GetChannelLastAvailableTime(int chanIdx)
         {
-            var value = HPFObject.GetChannelLastAvailableTime(chanIdx);
-            return value;
+            return HPFObject.GetChannelLastAvailableTime(chanIdx);
         }
         #endregion
     }
