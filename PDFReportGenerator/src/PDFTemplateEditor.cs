@@ -132,23 +132,23 @@ namespace PDFReportGenerator
         /// </summary>
         public static string GetStringBetween(string templateName, string startSection, string endSection)
         {
-            var stringbuilder = File.ReadAllLines(templateName);;
+            var templateLines = File.ReadAllLines(templateName);
             var toReturn = "";
-            for (int i = 0; i < stringbuilder.Length; i++)
+            for (int i = 0; i < templateLines.Length; i++)
             {
-                if (stringbuilder[i].StartsWith(startSection))
+                if (templateLines[i].StartsWith(startSection))
                 {
                     // The search starts at i, so a start line that also matches endSection returns
                     // an empty string.
-                    for (int j = i; j < stringbuilder.Length; j++)
+                    for (int j = i; j < templateLines.Length; j++)
                     {
-                        if (stringbuilder[j].StartsWith(endSection))
+                        if (templateLines[j].StartsWith(endSection))
                         {
                             return toReturn;
                         }
                         else
                         {
-                            toReturn += stringbuilder[j];
+                            toReturn += templateLines[j];
                         }
                     }
                     return toReturn;
