@@ -93,11 +93,8 @@ namespace VelleRel.TrignoSummary
             // Replaces the collections rather than clearing them, so views bound to the old
             // instances keep showing the old data.
             _ChannelDict = new Dictionary<Guid, PeakMeanChannel>();
-            _ChannelDict.Clear();
             _PeakValue = new ObservableCollection<PieDataPoint>();
-            _PeakValue.Clear();
             _MeanValue = new ObservableCollection<PieDataPoint>();
-            _MeanValue.Clear();
         }
 
         public void ReadData(Guid key, List<double> data)

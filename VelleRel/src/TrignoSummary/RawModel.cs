@@ -1,4 +1,3 @@
-#pragma warning disable 414, 3021, 0067
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -342,8 +341,6 @@ namespace VelleRel.TrignoSummary
                 int[] indexTranslation = new int[header.SampleNumPerFrame];
                 int[] perChannelSampleCounter = new int[header.ChannelNum];
                 int tempIndex = 0;
-                // widest channel
-                var maxWidth = paramList.Select(t => t.ChannelWidth).Max();
 
                 List<List<SummaryDataPoint>> _modelList = new List<List<SummaryDataPoint>>();
                 List<float> _gainList = new List<float>();
@@ -472,8 +469,6 @@ namespace VelleRel.TrignoSummary
                 int[] indexTranslation = new int[header.SampleNumPerFrame];
                 int[] perChannelSampleCounter = new int[header.ChannelNum];
                 int tempIndex = 0;
-                // widest channel
-                var maxWidth = paramList.Select(t => t.ChannelWidth).Max();
 
                 List<List<SummaryDataPoint>> _modelList = new List<List<SummaryDataPoint>>();
                 List<float> _gainList = new List<float>();

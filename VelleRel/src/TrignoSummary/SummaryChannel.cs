@@ -1,4 +1,3 @@
-#pragma warning disable 414, 3021, 0067
 using VelleRel.Util;
 using System;
 using System.Collections.Generic;

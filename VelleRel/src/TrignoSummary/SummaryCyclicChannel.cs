@@ -117,9 +117,6 @@ namespace VelleRel.TrignoSummary
         protected virtual void DeviationData()
         {
             StandardDeviationList = new List<SummaryDeviationPoint>();
-            var data = new List<SummaryDataPoint>();
-            var data1 = new List<double>();
-            var s = MathNet.Numerics.Statistics.Statistics.StandardDeviation(data1);
             for (var i = 0; i < _AverageData.Count; i++)
             {
                 // Takes the i-th point of every cycle, for example three cycles give three samples

@@ -111,9 +111,8 @@ namespace VelleRel.TrignoSummary
             var channelSampleCountLast = new int[shpfInfo.ChannelNum];
             var channelFrameStart = 0;
 
-            int maxchannelwidth = channelList.Max(t => t.ChannelWidth);
 
-            var factoryList = new List<List<SummaryDataPoint>>();
+            var channelSamples = new List<List<SummaryDataPoint>>();
             // Ready unless a source channel below finds no reference to pair with.
             mIsReady = true;
             for (var i = 0; i < channelList.Count; i++)
@@ -135,8 +134,7 @@ namespace VelleRel.TrignoSummary
                     }
             
                 }
-                var tmpFactoryList = new List<SummaryDataPoint>();
-                factoryList.Add(tmpFactoryList);
+                channelSamples.Add(new List<SummaryDataPoint>());
                 for (var j = 0; j < channelList[i].ChannelWidth; j++)
                 {
                     frameSampleToChannel[channelFrameStart] = i;
@@ -151,7 +149,7 @@ namespace VelleRel.TrignoSummary
                 {
                     // The time of each sample is its per-channel count divided by that channel's
                     // rate, added to the start. At 2000 Hz, sample 4000 falls at +2 s.
-                    factoryList[frameSampleToChannel[j]].Add(new SummaryDataPoint(_StartDateTime.AddSeconds(channelSampleCountLast[frameSampleToChannel[j]] / channelList[frameSampleToChannel[j]].PerChannelSampleRate), frame[j]));
+                    channelSamples[frameSampleToChannel[j]].Add(new SummaryDataPoint(_StartDateTime.AddSeconds(channelSampleCountLast[frameSampleToChannel[j]] / channelList[frameSampleToChannel[j]].PerChannelSampleRate), frame[j]));
                     channelSampleCountLast[frameSampleToChannel[j]]++;
                 }
             }
@@ -163,8 +161,8 @@ namespace VelleRel.TrignoSummary
 
             for (int i = 0; i < _ChannelModelList.Count; i++)
             {
-                var source = factoryList[_ChannelModelList[i].SourceID];
-                var reference = factoryList[_ChannelModelList[i].RefID];
+                var source = channelSamples[_ChannelModelList[i].SourceID];
+                var reference = channelSamples[_ChannelModelList[i].RefID];
                 _ChannelModelList[i].ReadData(source, reference, _StartDateTime, _EndDateTime);
             }
 
@@ -205,11 +203,10 @@ namespace VelleRel.TrignoSummary
             var channelSampleCountLast = new int[shpfInfo.ChannelNum];
             var frameCountIndex = 0;
 
-            int maxchannelwidth = channelList.Max(t => t.ChannelWidth);
 
 
 
-            var factoryList = new List<List<SummaryDataPoint>>();
+            var channelSamples = new List<List<SummaryDataPoint>>();
 
             foreach (var item in tm.TriggerMap)
             {
@@ -252,8 +249,7 @@ namespace VelleRel.TrignoSummary
 
             for (var i = 0; i < channelList.Count; i++)
             {
-                var tmpFactoryList = new List<SummaryDataPoint>();
-                factoryList.Add(tmpFactoryList);
+                channelSamples.Add(new List<SummaryDataPoint>());
                 for (var j = 0; j < channelList[i].ChannelWidth; j++)
                 {
                     frameSampleToChannel[frameCountIndex] = i;
@@ -266,7 +262,7 @@ namespace VelleRel.TrignoSummary
                 var frame = shpfFile.ReadDataFrame();
                 for (var j = 0; j < frame.Length; j++)
                 {
-                    factoryList[frameSampleToChannel[j]].Add(new SummaryDataPoint(_StartDateTime.AddSeconds(channelSampleCountLast[frameSampleToChannel[j]] / channelList[frameSampleToChannel[j]].PerChannelSampleRate), frame[j]));
+                    channelSamples[frameSampleToChannel[j]].Add(new SummaryDataPoint(_StartDateTime.AddSeconds(channelSampleCountLast[frameSampleToChannel[j]] / channelList[frameSampleToChannel[j]].PerChannelSampleRate), frame[j]));
                     channelSampleCountLast[frameSampleToChannel[j]]++;
                 }
             }
@@ -276,8 +272,8 @@ namespace VelleRel.TrignoSummary
 
             for (int i = 0; i < _ChannelModelList.Count; i++)
             {
-                var source = factoryList[_ChannelModelList[i].SourceID];
-                var reference = factoryList[_ChannelModelList[i].RefID];
+                var source = channelSamples[_ChannelModelList[i].SourceID];
+                var reference = channelSamples[_ChannelModelList[i].RefID];
                 _ChannelModelList[i].ReadData(source, reference, _StartDateTime, _EndDateTime);
             }
 
@@ -319,11 +315,10 @@ namespace VelleRel.TrignoSummary
             var channelSampleCountLast = new int[shpfInfo.ChannelNum];
             var frameCountIndex = 0;
 
-            int maxchannelwidth = channelList.Max(t => t.ChannelWidth);
 
 
 
-            var factoryList = new List<List<SummaryDataPoint>>();
+            var channelSamples = new List<List<SummaryDataPoint>>();
             // The source list can include the reference channel itself when it has no "threshold"
             // in its name.
             var sourcelist = channelList.Where(k => k.InternalName.IndexOf("threshold", StringComparison.OrdinalIgnoreCase) < 0).ToList();
@@ -353,8 +348,7 @@ namespace VelleRel.TrignoSummary
 
             for (var i = 0; i < channelList.Count; i++)
             {
-                var tmpFactoryList = new List<SummaryDataPoint>();
-                factoryList.Add(tmpFactoryList);
+                channelSamples.Add(new List<SummaryDataPoint>());
                 for (var j = 0; j < channelList[i].ChannelWidth; j++)
                 {
                     frameSampleToChannel[frameCountIndex] = i;
@@ -367,7 +361,7 @@ namespace VelleRel.TrignoSummary
                 var frame = shpfFile.ReadDataFrame();
                 for (var j = 0; j < frame.Length; j++)
                 {
-                    factoryList[frameSampleToChannel[j]].Add(new SummaryDataPoint(_StartDateTime.AddSeconds(channelSampleCountLast[frameSampleToChannel[j]] / channelList[frameSampleToChannel[j]].PerChannelSampleRate), frame[j]));
+                    channelSamples[frameSampleToChannel[j]].Add(new SummaryDataPoint(_StartDateTime.AddSeconds(channelSampleCountLast[frameSampleToChannel[j]] / channelList[frameSampleToChannel[j]].PerChannelSampleRate), frame[j]));
                     channelSampleCountLast[frameSampleToChannel[j]]++;
                 }
             }
@@ -377,8 +371,8 @@ namespace VelleRel.TrignoSummary
 
             for (int i = 0; i < _ChannelModelList.Count; i++)
             {
-                var source = factoryList[_ChannelModelList[i].SourceID];
-                var re = factoryList[_ChannelModelList[i].RefID];
+                var source = channelSamples[_ChannelModelList[i].SourceID];
+                var re = channelSamples[_ChannelModelList[i].RefID];
                 _ChannelModelList[i].ReadData(source, re, _StartDateTime, _EndDateTime);
             }
 

@@ -25,11 +25,11 @@ namespace VelleRel.TrignoSummary
             var max = list.Select(t => t.YValue).Max();
             // Spreads the cycle's samples evenly over the normalized range. With 0 to 1 and 200
             // samples, the step is 0.005.
-            float newfre = (_NormalMax - _NormalMin) / list.Count;
+            float step = (_NormalMax - _NormalMin) / list.Count;
             var newlist = new List<SummaryDataPoint>();
             for(int i=0;i< list.Count;i++)
             {
-                newlist.Add(new SummaryDataPoint(i*newfre, list[i].YValue));
+                newlist.Add(new SummaryDataPoint(i*step, list[i].YValue));
             }
             if (_RepeatIndex == 0)
             {
@@ -40,7 +40,7 @@ namespace VelleRel.TrignoSummary
                 _AverageData.Clear();
                 for (int i = 0; i < list.Count; i++)
                 {
-                    _AverageData.Add(new SummaryDataPoint(i * newfre, list[i].YValue));
+                    _AverageData.Add(new SummaryDataPoint(i * step, list[i].YValue));
                 }
             }
             else
@@ -52,7 +52,7 @@ namespace VelleRel.TrignoSummary
                 for (int i = 0; i < list.Count; i++)
                 {
                     // Running mean: after n cycles, the new value is (old * n + y) / (n + 1).
-                    _AverageData[i] = new SummaryDataPoint(i * newfre, (_AverageData[i].YValue * _RepeatIndex + list[i].YValue) / (_RepeatIndex + 1));
+                    _AverageData[i] = new SummaryDataPoint(i * step, (_AverageData[i].YValue * _RepeatIndex + list[i].YValue) / (_RepeatIndex + 1));
                 }
             }
 
@@ -64,7 +64,7 @@ namespace VelleRel.TrignoSummary
         {
             // Applies the gain to each point in place. Since the point objects are modified,
             // calling this again on the same source list scales them a second time.
-            _DataList = sourcelist.Where(t => (DateTime)t.XValue >= startdate && (DateTime)t.XValue <= enddate).Select(foo => { foo.YValue *= _Gain; return foo; }).ToList();
+            _DataList = sourcelist.Where(t => (DateTime)t.XValue >= startdate && (DateTime)t.XValue <= enddate).Select(point => { point.YValue *= _Gain; return point; }).ToList();
             _DownSampleList = FileUtils.DownSampleList(_DataList, 1000);
 
             // Buffered so that the cycle windows found in the reference signal can be cut from the

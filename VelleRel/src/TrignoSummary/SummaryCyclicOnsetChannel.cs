@@ -37,10 +37,10 @@ namespace VelleRel.TrignoSummary
             // The lambda scales each kept point in place, so the caller's points change too.
             // Reading the same list twice applies the gain twice.
             _DataList = sourcelist.Where(t => (DateTime)t.XValue >= startdate && (DateTime)t.XValue <= enddate).Select(
-                foo =>
+                point =>
                 {
-                    foo.YValue *= _Gain;
-                    return foo;
+                    point.YValue *= _Gain;
+                    return point;
                 }).ToList();
 
             _DownSampleList = FileUtils.DownSampleList(_DataList, 1000);
@@ -70,10 +70,8 @@ namespace VelleRel.TrignoSummary
                         // only opens a cycle.
                         if (_Start > _Stop)
                         {
-                            _Start = _Stop;
                             _Offset = 0;
                             _Start = (DateTime)reflist[i].XValue;
-                            _Stop = (DateTime)reflist[i].XValue;
 
                         }
                         else

@@ -155,9 +155,8 @@ namespace VelleRel.TrignoSummary
 
             // Per-channel count of samples read so far. Sample k of a channel lies k / (its sample
             // rate) seconds after the start.
-            var ChannelWidthIndex = new int[header.ChannelNum];
+            var perChannelSampleCounter = new int[header.ChannelNum];
             int sampleIndex = 0;
-            int maxWidth = parameterList.Select(t => t.ChannelWidth).Max();
 
             List<List<SummaryDataPoint>> tempSummaryDataList = new List<List<SummaryDataPoint>>();
 
@@ -203,14 +202,14 @@ namespace VelleRel.TrignoSummary
 
                     for (int j = 0; j < data.Length; j++)
                     {
-                        tempSummaryDataList[channelIndex[j]].Add(new SummaryDataPoint(_StartDateTime.AddSeconds(ChannelWidthIndex[channelIndex[j]] / parameterList[channelIndex[j]].PerChannelSampleRate), data[j] * gain));
+                        tempSummaryDataList[channelIndex[j]].Add(new SummaryDataPoint(_StartDateTime.AddSeconds(perChannelSampleCounter[channelIndex[j]] / parameterList[channelIndex[j]].PerChannelSampleRate), data[j] * gain));
 
-                        ChannelWidthIndex[channelIndex[j]]++;
+                        perChannelSampleCounter[channelIndex[j]]++;
                     }
                 }
                 // The end time comes from channel 0 alone. For example, 2000 samples at 1000 Hz
                 // end 2 s after the start.
-                _EndDateTime = _StartDateTime.AddSeconds(ChannelWidthIndex[0] / (float)parameterList[channelIndex[0]].PerChannelSampleRate);
+                _EndDateTime = _StartDateTime.AddSeconds(perChannelSampleCounter[0] / (float)parameterList[channelIndex[0]].PerChannelSampleRate);
 
                 _EndDateTime = DateTime.SpecifyKind(_EndDateTime, DateTimeKind.Utc);
   
@@ -244,12 +243,12 @@ namespace VelleRel.TrignoSummary
 
                         // In Relative mode X is seconds since the start, not a DateTime. The
                         // channels still get the absolute start and end.
-                        tempSummaryDataList[channelIndex[j]].Add(new SummaryDataPoint(ChannelWidthIndex[channelIndex[j]] / parameterList[channelIndex[j]].PerChannelSampleRate, data[j] * gain));
+                        tempSummaryDataList[channelIndex[j]].Add(new SummaryDataPoint(perChannelSampleCounter[channelIndex[j]] / parameterList[channelIndex[j]].PerChannelSampleRate, data[j] * gain));
 
-                        ChannelWidthIndex[channelIndex[j]]++;
+                        perChannelSampleCounter[channelIndex[j]]++;
                     }
                 }
-                _EndDateTime = _StartDateTime.AddSeconds(ChannelWidthIndex[0] / (float)parameterList[channelIndex[0]].PerChannelSampleRate);
+                _EndDateTime = _StartDateTime.AddSeconds(perChannelSampleCounter[0] / (float)parameterList[channelIndex[0]].PerChannelSampleRate);
 
                 _EndDateTime = DateTime.SpecifyKind(_EndDateTime, DateTimeKind.Utc);
 
@@ -267,7 +266,7 @@ namespace VelleRel.TrignoSummary
             }
 
             // The X axis spans 0 to channel 0's duration in seconds, in both modes.
-            _Line_X_Max = ChannelWidthIndex[0] / (float)parameterList[channelIndex[0]].PerChannelSampleRate;
+            _Line_X_Max = perChannelSampleCounter[0] / (float)parameterList[channelIndex[0]].PerChannelSampleRate;
             _Line_X_Min = 0;
 
             UpdateModel();
@@ -315,9 +314,8 @@ namespace VelleRel.TrignoSummary
 
             int[] channelIndex = new int[header.SampleNumPerFrame];
 
-            var ChannelWidthIndex = new int[header.ChannelNum];
+            var perChannelSampleCounter = new int[header.ChannelNum];
             int sampleIndex = 0;
-            int maxWidth = parameterList.Select(t => t.ChannelWidth).Max();
 
             List<List<SummaryDataPoint>> tempSummaryDataList = new List<List<SummaryDataPoint>>();
 
@@ -357,14 +355,14 @@ namespace VelleRel.TrignoSummary
 
                 for (int j = 0; j < data.Length; j++)
                 {
-                    tempSummaryDataList[channelIndex[j]].Add(new SummaryDataPoint(_StartDateTime.AddSeconds(ChannelWidthIndex[channelIndex[j]] / parameterList[channelIndex[j]].PerChannelSampleRate), data[j] * gain));
+                    tempSummaryDataList[channelIndex[j]].Add(new SummaryDataPoint(_StartDateTime.AddSeconds(perChannelSampleCounter[channelIndex[j]] / parameterList[channelIndex[j]].PerChannelSampleRate), data[j] * gain));
 
-                    ChannelWidthIndex[channelIndex[j]]++;
+                    perChannelSampleCounter[channelIndex[j]]++;
 
                 }
             }
             // AddSeconds keeps the Utc kind of the start time.
-            _EndDateTime = _StartDateTime.AddSeconds(ChannelWidthIndex[0] / (float)parameterList[channelIndex[0]].PerChannelSampleRate);
+            _EndDateTime = _StartDateTime.AddSeconds(perChannelSampleCounter[0] / (float)parameterList[channelIndex[0]].PerChannelSampleRate);
 
 
 
@@ -392,7 +390,7 @@ namespace VelleRel.TrignoSummary
                 }
             }
 
-            _Line_X_Max = ChannelWidthIndex[0] / (float)parameterList[channelIndex[0]].PerChannelSampleRate;
+            _Line_X_Max = perChannelSampleCounter[0] / (float)parameterList[channelIndex[0]].PerChannelSampleRate;
             _Line_X_Min = 0;
 
             UpdateModel();

@@ -28,12 +28,12 @@ namespace VelleRel.Util
                 return list;
             }
 
-            // Keeps every numerator-th item, the step rounded up so that at most n items are kept.
+            // Keeps every step-th item, the step rounded up so that at most n items are kept.
             // For example, 25 items with n = 10 give a step of 3 and 9 items.
-            int numerator = (list.Count + n - 1) / n;
+            int step = (list.Count + n - 1) / n;
             for(int i = 0; i < list.Count; i++)
             {
-                if(temp.Count == (i / numerator))
+                if(temp.Count == (i / step))
                 {
                     temp.Add(list[i]);
                 }
@@ -57,10 +57,10 @@ namespace VelleRel.Util
             }
 
             // calculate the new array acording to n;
-            float denominator = (float)list.Count / (float)n;
+            float step = (float)list.Count / n;
             for (int i = 0; i < n; i++)
             {
-                temp.Add(list[(int)Math.Round(denominator * i)]);
+                temp.Add(list[(int)Math.Round(step * i)]);
             }
 
             return temp;
