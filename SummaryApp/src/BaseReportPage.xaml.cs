@@ -222,15 +222,15 @@ namespace SummaryApp
         {
             // This turns a 1-based index into spreadsheet-style letters: 1 -> "A", 26 -> "Z", 27
             // -> "AA", 52 -> "AZ". Zero or a negative index gives an empty string.
-            int temporaryVariable = labelIndex;
+            int dividend = labelIndex;
             string returnString = string.Empty;
-            while (temporaryVariable > 0)
+            while (dividend > 0)
             {
                 // Subtracting 1 first makes 'A'..'Z' stand for 1..26 with no zero digit. That is
                 // why 26 gives "Z" and not "A@".
-                int modulo = (temporaryVariable - 1) % 26;
+                int modulo = (dividend - 1) % 26;
                 returnString = Convert.ToChar(65 + modulo).ToString() + returnString;
-                temporaryVariable = (int)((temporaryVariable - modulo) / 26);
+                dividend = (dividend - modulo) / 26;
             }
             return returnString;
         }

@@ -265,7 +265,7 @@ namespace SummaryApp {
         // saved at the export size without being shown.
         foreach (KeyValuePair<string, SfChart> chart_entry in _ChartDictForReports) {
           //images are saved as key.png in the user's specified folder
-          string name = chart_entry.Key.ToString() + ".png";
+          string name = chart_entry.Key + ".png";
           string path = report_folder_path + "images/" + name;
           SfChart chart = chart_entry.Value;
 
@@ -282,7 +282,7 @@ namespace SummaryApp {
             newChart.Width = 80;
             newChart.Height = 80;
 
-            hwndSource.RootVisual = newChart as Visual;
+            hwndSource.RootVisual = newChart;
             newChart.Save(path);
           } else if (chart_entry.Key.Contains("header_mufrplot")) {
             // The firing-rate plot is switched to visible first, so its clone has laid-out content
@@ -311,7 +311,7 @@ namespace SummaryApp {
               }
             }
 
-            hwndSource.RootVisual = newChart as Visual;
+            hwndSource.RootVisual = newChart;
             newChart.Save(path);
           } else if (chart_entry.Key.Contains("header_rawplot")) {
             MainChart.clk_ShowEMGData(null, null);
@@ -332,11 +332,9 @@ namespace SummaryApp {
               }
             }
 
-            hwndSource.RootVisual = newChart as Visual;
+            hwndSource.RootVisual = newChart;
             newChart.Save(path);
           }
-          name = "";
-          path = "";
           hwndSource.RemoveHook(FileUtility.ApplicationMessageFilter);
         }
 
@@ -420,7 +418,7 @@ namespace SummaryApp {
       int muapImages = NoOfMuap;
       var _Images = chartDictForReports.Take(muapImages).ToDictionary(kv => kv.Key, kv => kv.Value);
 
-      int plotContainingPageCount = (int)Math.Ceiling(chartDictForReports.Where(x => x.Key.Contains("subplot")).ToDictionary(kv => kv.Key, kv => kv.Value).Count / (float)6.0f);
+      int plotContainingPageCount = (int)Math.Ceiling(chartDictForReports.Where(x => x.Key.Contains("subplot")).ToDictionary(kv => kv.Key, kv => kv.Value).Count / 6.0f);
 
       // Keeps only the whole-collection images and those for intervals still in the list box;
       // images of deleted intervals are dropped before the pages are laid out.
@@ -582,7 +580,7 @@ namespace SummaryApp {
           }
         }
       }
-      BarPlotViewModel MUAP_Amplitude_distribution_ViewModel = new BarPlotViewModel(); ;
+      BarPlotViewModel MUAP_Amplitude_distribution_ViewModel = new BarPlotViewModel();
       MUAP_Amplitude_distribution_ViewModel.Datas = Histogram1DataList;
 
       var chart = Create_MUAP_Amplitude_distribution_HistogramPlot(MUAP_Amplitude_distribution_ViewModel);
@@ -593,7 +591,6 @@ namespace SummaryApp {
       List<BarPlotModel> Histogram2DataList = new List<BarPlotModel>();
 
       //1. get list of time spans that contain "MUFiringRate" in their names
-      var rand = new Random();
       List<TimeSpanDataChannel> MUFR_Times = _TellemexDataModel.TimeSpanChannels.FindAll(item => (item.ChannelName.Contains("MUfiringrate") && item.ChannelName.Contains(MainWindowProperties.SENSOR_TAG)));
       Dictionary<int, float> MUFiringRates = new Dictionary<int, float>();
       foreach (TimeSpanDataChannel muft in MUFR_Times) {

@@ -46,7 +46,7 @@ namespace SummaryApp
             {
                 // Each chart uses the combined minimum and maximum, which only become final after
                 // the loop above has seen every unit.
-                SfChart sfCHart = new SfChart
+                SfChart chart = new SfChart
                 {
                     SecondaryAxis = new NumericalAxis { Visibility = System.Windows.Visibility.Visible, ShowGridLines = false, Header = "MU " + (i + 1).ToString(), Minimum = _Ymin_MUAP, Maximum = _Ymax_MUAP, MaximumLabels=0},
                     PrimaryAxis=new NumericalAxis { Visibility=System.Windows.Visibility.Collapsed, ShowGridLines = false,MaximumLabels=0}
@@ -58,13 +58,13 @@ namespace SummaryApp
                     XBindingPath = "XValue",
                     YBindingPath = "YValue",
                 };
-                sfCHart.Series.Add(fl);
+                chart.Series.Add(fl);
                 // A row is added before the chart is placed in it, keeping row i and chart i
                 // aligned.
                 grid_MUAPArea.RowDefinitions.Add(new System.Windows.Controls.RowDefinition() { Height = new System.Windows.GridLength(80, System.Windows.GridUnitType.Pixel) });
-                grid_MUAPArea.Children.Add(sfCHart);
-                System.Windows.Controls.Grid.SetRow(sfCHart, i);
-                MUAPCharts.Add(sfCHart);
+                grid_MUAPArea.Children.Add(chart);
+                System.Windows.Controls.Grid.SetRow(chart, i);
+                MUAPCharts.Add(chart);
             }
         }
     }

@@ -16,13 +16,13 @@ namespace SummaryApp
         double lastMin;
         double lastMax;
 
-        Dictionary<IntervalRange, PerformanceValue> SeriesAssocaition;
+        Dictionary<IntervalRange, PerformanceValue> SeriesAssociation;
 
 
         public PerformanceIndexChart()
         {
             InitializeComponent();
-            SeriesAssocaition = new Dictionary<IntervalRange, PerformanceValue>();
+            SeriesAssociation = new Dictionary<IntervalRange, PerformanceValue>();
             PerformanceValues = new ObservableCollection<PerformanceValue>();
             plot_ColumnSeries.Palette = ChartColorPalette.Custom;
             plot_ColumnSeries.ColorModel = MainWindowProperties.LineBrushModel;
@@ -43,13 +43,13 @@ namespace SummaryApp
 
             // Step size; with min 0 and max 10 it is 0.01, so x runs 0, 0.01, ... 9.99 and never
             // reaches max.
-            double PointsPerAxis = (max - min) / PointsPerDataArea;
+            double step = (max - min) / PointsPerDataArea;
             for (int i = 0; i < slopes.Count; i++)
             {
                 List<double> points = new List<double>();
                 for (int j = 0; j < PointsPerDataArea; j++)
                 {
-                    double y = Math.Exp((min + (j) * PointsPerAxis) * slopes[i]) * offsets[i];
+                    double y = Math.Exp((min + (j) * step) * slopes[i]) * offsets[i];
                     points.Add(y);
                 }
                 sums.Add(points);
@@ -75,7 +75,7 @@ namespace SummaryApp
             lastMax = max;
             // Adding the same range twice throws here, after the value has already been added to
             // the chart.
-            SeriesAssocaition.Add(range, pv);
+            SeriesAssociation.Add(range, pv);
         }
 
         /// <summary>
@@ -85,7 +85,7 @@ namespace SummaryApp
         {
             try
             {
-                PerformanceValues.Remove(SeriesAssocaition[irange]);
+                PerformanceValues.Remove(SeriesAssociation[irange]);
             }
             catch
             {
@@ -93,7 +93,7 @@ namespace SummaryApp
             }
             try
             {
-                SeriesAssocaition.Remove(irange);
+                SeriesAssociation.Remove(irange);
             }
             catch
             {

@@ -81,19 +81,19 @@ typeof(RawCrossHairBehavior), new PropertyMetadata(null));
 
                 if (_series != null)
                 {
-                    if (pointx >= 0 && pointx < ((ChartSeries)_series).DataCount)
+                    if (pointx >= 0 && pointx < _series.DataCount)
                     {
                         #region LIVE-SCRUBBING
 
                         // Create ToolTip Info Pairs (X , Y)
                         this.customInfo = new RawChartCustomInfo()
                                           {
-                                                LabelX = ((ChartSeries)_series).Label,
+                                                LabelX = _series.Label,
                                                 LabelY = this.ChartArea.SecondaryAxis.Header.ToString(),
                                           };
 
                         // If ItemsSource is not a List<RawData>, ValueX stays unset.
-                        var source1 = ((ChartSeries)_series).ItemsSource as List<RawData>;
+                        var source1 = _series.ItemsSource as List<RawData>;
 
                         if (source1 != null)
                             this.customInfo.ValueX = source1[(int)pointx].TimeStamp.ToString("mm:ss");
@@ -163,12 +163,12 @@ typeof(RawCrossHairBehavior), new PropertyMetadata(null));
             if (pointx < rect.Left + point)
             {
                 Canvas.SetLeft(RawSummaryControl, pointx + RawSummaryControl.ActualWidth);
-                Canvas.SetTop(RawSummaryControl, Convert.ToDouble(ChartArea.SeriesClipRect.Top));
+                Canvas.SetTop(RawSummaryControl, ChartArea.SeriesClipRect.Top);
             }
             else
             {
                 Canvas.SetLeft(RawSummaryControl, ChartArea.SeriesClipRect.Left);
-                Canvas.SetTop(RawSummaryControl, Convert.ToDouble(ChartArea.SeriesClipRect.Top));
+                Canvas.SetTop(RawSummaryControl, ChartArea.SeriesClipRect.Top);
             }
         }
 

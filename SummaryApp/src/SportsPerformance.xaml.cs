@@ -66,10 +66,10 @@ namespace SummaryApp
             {
                 CreateBusyIndicator();
             }
-            this.Loaded += ClinicalAssessment_Loaded;
+            this.Loaded += SportsPerformance_Loaded;
             
         }
-        void ClinicalAssessment_Loaded(object sender, RoutedEventArgs e)
+        void SportsPerformance_Loaded(object sender, RoutedEventArgs e)
         {
             Summary_Click(null, null);
         }
@@ -275,10 +275,8 @@ namespace SummaryApp
                 {
                     maxAmp = currentMaxAmp;
                     var trendline = (regressionPlotControl.ScatterSeries[i] as ScatterSeries).Trendlines.First();
-                    double trendSlope = trendline.Slope;
-                    double trendIntercept = trendline.Intercept;
-                    maxAmpSlope = trendSlope;
-                    maxAmpIntercept = trendIntercept;
+                    maxAmpSlope = trendline.Slope;
+                    maxAmpIntercept = trendline.Intercept;
                 }
             }
 
@@ -583,12 +581,12 @@ namespace SummaryApp
                         ptsPlot.Save(MainImagePath);
                     }
                     {/*Second page is the Performance Indices calculations*/
-                        var PerformanceIndexChart = this.performanceIndexChart.plot_ParentChart.Clone() as SfChart;
-                        PerformanceIndexChart.FontSize = 48;
-                        PerformanceIndexChart.Width = 1024;
-                        PerformanceIndexChart.Height = 768;
-                        hwndSource.RootVisual = PerformanceIndexChart;
-                        PerformanceIndexChart.Save(MUAP_PerformanceIndexImagePath);
+                        var indexChart = this.performanceIndexChart.plot_ParentChart.Clone() as SfChart;
+                        indexChart.FontSize = 48;
+                        indexChart.Width = 1024;
+                        indexChart.Height = 768;
+                        hwndSource.RootVisual = indexChart;
+                        indexChart.Save(MUAP_PerformanceIndexImagePath);
 
                         /*Pass along graph locations here before generating the report*/
                         var imagesDic = new Dictionary<string, List<string>>() {

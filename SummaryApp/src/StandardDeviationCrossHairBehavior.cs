@@ -24,7 +24,7 @@ typeof(StandardDeviationCrossHairBehavior), new PropertyMetadata(null));
         /// <summary>
         /// Gets or sets the StandardDeviationPanel summary items style
         /// </summary>
-        public Style StandardDeviationSummaryItemsStyle
+        public Style StandardDeviationItemsStyle
         {
             get { return (Style)GetValue(StandardDeviationItemsStyleProperty); }
             set { SetValue(StandardDeviationItemsStyleProperty, value); }
@@ -77,19 +77,19 @@ typeof(StandardDeviationCrossHairBehavior), new PropertyMetadata(null));
 
                 if (_series != null)
                 {
-                    if (pointx >= 0 && pointx < ((ChartSeries)_series).DataCount)
+                    if (pointx >= 0 && pointx < _series.DataCount)
                     {
                         #region LIVE-SCRUBBING
 
                         // Create ToolTip Info Pairs (X , Y)
                         this.customInfo = new StandardDeviationChartCustomInfo()
                                           {
-                                                LabelX = ((ChartSeries)_series).Label,
+                                                LabelX = _series.Label,
                                                 LabelY = this.ChartArea.SecondaryAxis.Header.ToString(),
                                           };
 
                         // With any other ItemsSource type, ValueX is left empty.
-                        var source1 = ((ChartSeries)_series).ItemsSource as List<StandardDeviationData>;
+                        var source1 = _series.ItemsSource as List<StandardDeviationData>;
 
                         if (source1 != null)
                             this.customInfo.ValueX = ((float)source1[(int)pointx].XValue).ToString();
@@ -159,12 +159,12 @@ typeof(StandardDeviationCrossHairBehavior), new PropertyMetadata(null));
             if (pointx < rect.Left + point)
             {
                 Canvas.SetLeft(StandardDeviationSummaryControl, pointx + StandardDeviationSummaryControl.ActualWidth);
-                Canvas.SetTop(StandardDeviationSummaryControl, Convert.ToDouble(ChartArea.SeriesClipRect.Top));
+                Canvas.SetTop(StandardDeviationSummaryControl, ChartArea.SeriesClipRect.Top);
             }
             else
             {
                 Canvas.SetLeft(StandardDeviationSummaryControl, ChartArea.SeriesClipRect.Left);
-                Canvas.SetTop(StandardDeviationSummaryControl, Convert.ToDouble(ChartArea.SeriesClipRect.Top));
+                Canvas.SetTop(StandardDeviationSummaryControl, ChartArea.SeriesClipRect.Top);
             }
         }
 

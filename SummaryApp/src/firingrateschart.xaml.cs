@@ -153,9 +153,9 @@ namespace SummaryApp
             double totalSeconds = model.TimeSpanChannels.First().VisibleDatas.Last().TimeStamp.TotalSeconds / 2;
             _LeftTimeSpan = new TimeSpan(0, 0, (int)totalSeconds - 1);
             _RightTimeSpan = new TimeSpan(0, 0, (int)totalSeconds + 1);
-            murfIntervalSelector1 = new VerticalLineAnnotation
+            mufrIntervalSelector1 = new VerticalLineAnnotation
             {
-                X1 = (double)_LeftTimeSpan.TotalMilliseconds,
+                X1 = _LeftTimeSpan.TotalMilliseconds,
                 Stroke = new SolidColorBrush(Colors.Green),
                 StrokeThickness = 2,
                 StrokeDashArray = new DoubleCollection(new double[] { 2, 2 }),
@@ -163,22 +163,22 @@ namespace SummaryApp
                 CanDrag = true
             };
             // Removing the handler before adding it keeps it attached exactly once.
-            murfIntervalSelector1.DragCompleted -= VerticalLine_TimeSpan_DragCompleted;
-            murfIntervalSelector1.DragCompleted += VerticalLine_TimeSpan_DragCompleted;
+            mufrIntervalSelector1.DragCompleted -= VerticalLine_TimeSpan_DragCompleted;
+            mufrIntervalSelector1.DragCompleted += VerticalLine_TimeSpan_DragCompleted;
 
-            murfIntervalSelector2 = new VerticalLineAnnotation
+            mufrIntervalSelector2 = new VerticalLineAnnotation
             {
-                X1 = (double)_RightTimeSpan.TotalMilliseconds,
+                X1 = _RightTimeSpan.TotalMilliseconds,
                 Stroke = new SolidColorBrush(Colors.Green),
                 StrokeThickness = 2,
                 StrokeDashArray = new DoubleCollection(new double[] { 2, 2 }),
                 ShowAxisLabel = false,
                 CanDrag = true
             };
-            murfIntervalSelector2.DragCompleted -= VerticalLine2_TimeSpan_DragCompleted;
-            murfIntervalSelector2.DragCompleted += VerticalLine2_TimeSpan_DragCompleted;
-            plot_FiringRatePlot.Annotations.Add(murfIntervalSelector1);
-            plot_FiringRatePlot.Annotations.Add(murfIntervalSelector2);
+            mufrIntervalSelector2.DragCompleted -= VerticalLine2_TimeSpan_DragCompleted;
+            mufrIntervalSelector2.DragCompleted += VerticalLine2_TimeSpan_DragCompleted;
+            plot_FiringRatePlot.Annotations.Add(mufrIntervalSelector1);
+            plot_FiringRatePlot.Annotations.Add(mufrIntervalSelector2);
             // Draws the initial selection rectangle between the two lines.
             Lock_Click();
         }
@@ -280,14 +280,14 @@ namespace SummaryApp
             // milliseconds to stay aligned with it.
             _LeftTimeSpan = (TimeSpan)e.NewValue.X1;
             _RightTimeSpan = (TimeSpan)e.NewValue.X2;
-            murfIntervalSelector1.X1 = (double)_LeftTimeSpan.TotalMilliseconds;
-            murfIntervalSelector2.X1 = (double)_RightTimeSpan.TotalMilliseconds;
+            mufrIntervalSelector1.X1 = _LeftTimeSpan.TotalMilliseconds;
+            mufrIntervalSelector2.X1 = _RightTimeSpan.TotalMilliseconds;
         }
 
 
 
-        VerticalLineAnnotation murfIntervalSelector1;
-        VerticalLineAnnotation murfIntervalSelector2;
+        VerticalLineAnnotation mufrIntervalSelector1;
+        VerticalLineAnnotation mufrIntervalSelector2;
         public SportsPerformance sp;
         public ClinicalAssessment ca;
         public void Add_Click(string label, ListBox intervalListBox, out List<TimeSpanDataChannel> intervalData, out IntervalRange irange)

@@ -1,5 +1,4 @@
 using PDFReportGenerator;
-using Syncfusion.SfBusyIndicator.WPF;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -101,7 +100,6 @@ namespace SummaryApp{
                 var strs = name.Split('_');
                 if (param.Name.Contains("sensor_")) {
                     int start = "sensor_".Length;
-                    var num = new string(param.Name.Split('_')[1].Where(p => Char.IsDigit(p)).ToArray());
                     // Only the single character after "sensor_" becomes the id, so this handles
                     // sensor ids 0 to 9. Everything after that digit becomes the parameter's new
                     // name.
@@ -156,8 +154,6 @@ namespace SummaryApp{
                             Model.SensorData[sensorId].MotorUnitShapes.Add(muId, setofChannels);
 
 
-                            var absAmplitudes = wave.Select(x => Math.Abs(x));
-                            var largestValue = Math.Abs(absAmplitudes.Max());
                             var absAmp = wave.Select(x => Math.Abs(x)).ToList();
                             // Peak is the largest absolute sample, so a negative spike counts by
                             // its magnitude. Example: [0.2, -0.7, 0.5] gives 0.7. An empty wave
@@ -440,8 +436,6 @@ namespace SummaryApp{
 
 
         public List<TimeSpanDataChannel> GetActiveMUFRs(List<TimeSpanDataChannel> IntervalChannelList,String filter) {
-            var temp = new List<TimeSpanDataChannel>();
-
             // Keeps only firing-rate channels that match the filter and have at least one sample
             // above 1.8.
             return IntervalChannelList.FindAll(item => item.ChannelName.Contains("MUfiringrate") && item.ChannelName.Contains(filter))
@@ -456,16 +450,13 @@ namespace SummaryApp{
 
 
         private VelleRel.TrignoSummary.RawModel CreateRawModel(string filename) {
-            List<string> temp = new List<string>();
-            temp.Add("threshold");
             VelleRel.TrignoSummary.RawModel RM = new VelleRel.TrignoSummary.RawModel(filename, false, 1, VelleRel.TrignoSummary.TimeRangeType.Absolute);
             return RM;
         }
 
         public void LoadData(string filePath) {
 
-            string fileName = filePath;
-            VelleRel.TrignoSummary.RawModel RM = CreateRawModel(fileName);
+            VelleRel.TrignoSummary.RawModel RM = CreateRawModel(filePath);
             timeSpanChannels = GenerateTimeSpanChannels(RM);
             // The index is set through the property so that bound views get the change
             // notification.
