@@ -69,7 +69,6 @@ namespace SummaryApp
                 return;
 
             var intervalRange     = (IntervalRange)this.intervalListBox.SelectedItem;
-            var intervalLabel     = intervalRange.IntervalLabel.Split()[0];
 
             // Every interval's shapes are reset to LightSteelBlue and only the chosen one gets
             // PaleVioletRed, so at most one interval is highlighted. Colours are left alone when

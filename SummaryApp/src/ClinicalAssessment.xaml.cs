@@ -155,10 +155,6 @@ namespace SummaryApp {
       IntervalRange newInterval;
       MainChart.Add_Click(currentLabel, intervalListBox, out segmentEMGDatas, out newInterval);
 
-      var lastInterval = MainChart._IntervalList.Last().Begin;
-      var lastEnd = MainChart._IntervalList.Last().End;
-      var historicalDataUniqueIdentifierPrefix = $"{lastInterval.ToString("mm\\-ss\\.fff")}_{lastEnd.ToString("mm\\-ss\\.fff")}_";
-
       intervalListBox.SelectedItem = newInterval;
       IntervalListBox_Selected(null, null);
       // When the interval holds no active motor units the histogram builder returns null and this
@@ -219,7 +215,6 @@ namespace SummaryApp {
 
         // Every strip line is reset to the default colour and only those belonging to the selected
         // interval are tinted, so exactly one interval appears highlighted at a time.
-        var label = item.IntervalLabel.Split()[0];
         if (MainChart.ListBoxTable.ContainsKey(item)) {
           foreach (var pair in MainChart.ListBoxTable) {
             var brush = Brushes.LightSteelBlue;
@@ -412,13 +407,6 @@ namespace SummaryApp {
     }
     private List<Dictionary<string, List<string>>> GetReportPagesForPDF(Dictionary<string, SfChart> chartDictForReports, int NoOfMuap, string directory) {
       List<Dictionary<string, List<string>>> res = new List<Dictionary<string, List<string>>>();
-
-      // Assumes the first NoOfMuap dictionary entries are the muap charts, which holds because
-      // processTELLEMEXData adds them right after the two header plots.
-      int muapImages = NoOfMuap;
-      var _Images = chartDictForReports.Take(muapImages).ToDictionary(kv => kv.Key, kv => kv.Value);
-
-      int plotContainingPageCount = (int)Math.Ceiling(chartDictForReports.Where(x => x.Key.Contains("subplot")).ToDictionary(kv => kv.Key, kv => kv.Value).Count / 6.0f);
 
       // Keeps only the whole-collection images and those for intervals still in the list box;
       // images of deleted intervals are dropped before the pages are laid out.

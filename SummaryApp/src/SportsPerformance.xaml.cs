@@ -97,7 +97,6 @@ namespace SummaryApp
             if (intervalListBox.Items.IndexOf(intervalListBox.SelectedItem) >= 0)
             {
                 IntervalRange selectedILabelBoxItem = (IntervalRange)intervalListBox.SelectedItem;
-                string selectedILabel = selectedILabelBoxItem.IntervalLabel.Split()[0];
 
                 //Find and change background color of stripLine in chart based on the Double clicked item
                 if (MainChart.ListBoxTable.ContainsKey(selectedILabelBoxItem))
